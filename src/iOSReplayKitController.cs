@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class IOSReplayKitController : SingletonBehaviour<IOSReplayKitController>
+{
+	/// <summary>
+	/// Does nothing. The class adds no members of its own.
+	/// </summary>
+	public IOSReplayKitController()
+	{
+	}
+}
