@@ -416,7 +416,7 @@ public class ArrowMovementTraining : MonoBehaviour
             rigidBody.AddForce(arrowDir * speed, ForceMode2D.Impulse);
         }
 
-        if (SingletonBehaviour<InventoryController>.instance.CurrentArrow == ArrowType.Arrow)
+        if (SingletonBehaviour<InventoryController>.instance.CurrentArrow == ArrowType.Standard)
         {
             SingletonBehaviour<SoundController>.instance.PlayArrowThrowSound();
         }

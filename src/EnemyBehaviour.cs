@@ -5,7 +5,11 @@ using System.Collections;
 public enum EnemyType
 {
     Janissary,
-    Bogatyr
+    Bogatyr,
+    Green,
+    Yellow,
+    Red,
+    Templar
 }
 
 public class EnemyBehaviour :MonoBehaviour

@@ -185,16 +185,16 @@ public class TrainingManager : SingletonBehaviour<TrainingManager>
         if (InventoryController.instance.TryBow != BowType.Standard)
             SingletonBehaviour<UITraining>.instance.ButtonBows((int)InventoryController.instance.TryBow);
 
-        if (InventoryController.instance.TryHelmet != HelmetType.None)
+        if (InventoryController.instance.TryHelmet != HelmetType.Standard)
             SingletonBehaviour<UITraining>.instance.ButtonHelmets((int)InventoryController.instance.TryHelmet - 1);   // 0 indexli... baþtaki Nullable'ý çýkardýk
 
-        if (InventoryController.instance.TryArmor != ArmorType.None)
+        if (InventoryController.instance.TryArmor != ArmorType.Standard)
             SingletonBehaviour<UITraining>.instance.ButtonArmors((int)InventoryController.instance.TryArmor - 1);    // 0 indexli... baþtaki Nullable'ý çýkardýk
 
-        if (InventoryController.instance.TryArrow != ArrowType.Iron)    // not dynamic
+        if (InventoryController.instance.TryArrow != ArrowType.Standard)    // not dynamic
             SingletonBehaviour<UITraining>.instance.ButtonArrowPowers((int)InventoryController.instance.TryArrow);
 
-        if (InventoryController.instance.TryShield != ShieldType.Clean)
+        if (InventoryController.instance.TryShield != ShieldType.Standard)
             SingletonBehaviour<UITraining>.instance.ButtonShields((int)InventoryController.instance.TryShield);
     }
 

@@ -248,7 +248,7 @@ public class UIProfile : SingletonBehaviour<UIProfile>
 		// Any bow except 8 returns a non-Robin character to Robin first. That call resets the bow
 		// sprites to 0, so it must run before the sprites below.
 		if (index != 8) {
-			if (InventoryController.instance.CurrentCharacter != CharacterType.Robin) {
+			if (InventoryController.instance.CurrentCharacter != CharacterType.Standard) {
 				ButtonCharacters(0);
 			}
 		}
@@ -262,7 +262,7 @@ public class UIProfile : SingletonBehaviour<UIProfile>
 	public void ButtonHelmets(int index)
 	{
 		// Returning to Robin also resets the bow, arrow, sadak and armor sprites to index 0.
-		if (InventoryController.instance.CurrentCharacter != CharacterType.Robin) {
+		if (InventoryController.instance.CurrentCharacter != CharacterType.Standard) {
 			ButtonCharacters(0);
 		}
 		helmetSR.sprite = helmetSprites[index];
@@ -272,7 +272,7 @@ public class UIProfile : SingletonBehaviour<UIProfile>
 
 	public void ButtonArmors(int index)
 	{
-		if (InventoryController.instance.CurrentCharacter != CharacterType.Robin) {
+		if (InventoryController.instance.CurrentCharacter != CharacterType.Standard) {
 			ButtonCharacters(0);
 		}
 		armorSR.sprite = armorSprites[index];
