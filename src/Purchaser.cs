@@ -26,7 +26,6 @@ public class Purchaser : SingletonBehaviour<Purchaser>, IStoreListener
 			}
 			UnityPurchasing.Initialize(this, builder);
 		}
-		DontDestroyOnLoad(gameObject);
 	}
 
 	public void Buy90Diamonds() { BuyProduct(90); }

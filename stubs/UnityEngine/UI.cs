@@ -70,9 +70,34 @@ namespace UnityEngine.UI
             public OptionData(string text) { this.text = text; }
         }
 
+        int selected;
         public List<OptionData> options = new List<OptionData>();
         public Text captionText;
-        public int value { get; set; }
+        public UnityEngine.Events.UnityEvent<int> onValueChanged = new UnityEngine.Events.UnityEvent<int>();
+
+        /// <summary>Setting another value shows its option's text and raises onValueChanged.</summary>
+        public int value
+        {
+            get => selected;
+            set
+            {
+                if (selected == value) return;
+                selected = value;
+                if (captionText != null && value < options.Count) captionText.text = options[value].text;
+                onValueChanged.Invoke(value);
+            }
+        }
+    }
+}
+
+namespace UnityEngine.Events
+{
+    /// <summary>A UI event whose listeners the scene wires.</summary>
+    public class UnityEvent<T>
+    {
+        readonly List<Action<T>> listeners = new List<Action<T>>();
+        public void AddListener(Action<T> call) => listeners.Add(call);
+        public void Invoke(T arg) { foreach (Action<T> l in listeners.ToArray()) l(arg); }
     }
 }
 
