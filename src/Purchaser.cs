@@ -8,7 +8,7 @@ using UnityEngine.Purchasing;
 /// </summary>
 public class Purchaser : SingletonBehaviour<Purchaser>, IStoreListener
 {
-	private static IStoreController storeController;
+	private IStoreController storeController;
 
 	private static readonly int[] diamondPacks = { 90, 500, 1200, 2500, 6500, 14000 };
 
@@ -19,13 +19,11 @@ public class Purchaser : SingletonBehaviour<Purchaser>, IStoreListener
 
 	void Start()
 	{
-		if (storeController == null) {
-			ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
-			foreach (int pack in diamondPacks) {
-				builder.AddProduct(ProductId(pack), ProductType.Consumable);
-			}
-			UnityPurchasing.Initialize(this, builder);
+		ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+		foreach (int pack in diamondPacks) {
+			builder.AddProduct(ProductId(pack), ProductType.Consumable);
 		}
+		UnityPurchasing.Initialize(this, builder);
 	}
 
 	public void Buy90Diamonds() { BuyProduct(90); }

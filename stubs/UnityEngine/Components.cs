@@ -108,7 +108,11 @@ namespace UnityEngine
             Debug.Log("[Sound] " + gameObject.name + " plays " + clip?.name);
         }
 
-        public void Stop() => playing = false;
+        public void Stop()
+        {
+            playing = false;
+            oneShotUntil = float.MinValue;
+        }
 
         /// <summary>A one-shot counts as playing for one second.</summary>
         public void PlayOneShot(AudioClip oneShot)
