@@ -89,7 +89,7 @@ public class UICampaignMap : SingletonBehaviour<UICampaignMap>
             // Slot 0 is always null, and the check skips it.
             if (townSliders[i])
             {
-                totalAutoCollCoins += townSliders[i].GetComponentInChildren<RewardTimer>().AutoCollectedCoins;
+                totalAutoCollCoins += townSliders[i].GetComponentInChildren<RewardTimer>(true).AutoCollectedCoins;
             }
         }
 

@@ -64,6 +64,31 @@ public class CampaignMapTests : TestHost
     }
 
     [Fact]
+    public void AutoCollectCostsTwentyFiveDiamondsAndCollectsWholePeriodsOnOpeningOrOpensPurchasePanel()
+    {
+        UnityEngine.Random.InitState(1);
+        Progress(2, 1);
+        PlayerPrefs.SetInt("DiamondCount", 30);
+        Boot("CampaignMap");
+        Do("click UICampaignMap.ButtonLevel 1");
+        Assert.True(Find("FightAgainPopup").activeSelf);
+        Do("click UICampaignMap.ButtonAutoCollectYes");
+        Assert.True(Part(1, "MagnetImage").activeSelf);
+        Do("click UICampaignMap.ButtonAutoCollectYes");
+        Assert.Equal(5, PlayerPrefs.GetInt("DiamondCount"));
+        Assert.True(Find("IAPPanel").activeSelf);
+
+        PlayerPrefs.SetString("CampaignTown1StartTime", Ago(20));
+        PlayerPrefs.SetFloat("CampaignTown1TimeInterval", 21600f);
+        Engine.LoadScene("CampaignMap");
+        Do("wait 2");
+        Assert.Contains("750", Find("AutoColCoinsPopup/Text").GetComponent<Text>().text);
+        Assert.Equal(0, PlayerPrefs.GetInt("CoinCount"));
+        Do("click UICampaignMap.ButtonAutoColCoinsPopupOK");
+        Assert.Equal(750, PlayerPrefs.GetInt("CoinCount"));
+    }
+
+    [Fact]
     public void FogBoardExploresForADayAndInstantExploreCostsADiamondPerQuarterHourLeft()
     {
         Progress(6, 5);
