@@ -148,7 +148,8 @@ public class UITraining : SingletonBehaviour<UITraining>
             SingletonBehaviour<UITraining>.instance.ButtonArmors(7);
 
             ShieldImage2.gameObject.SetActive(false);
-            SingletonBehaviour<TrainingManager>.instance.ShieldUse -= 1;   // sadece templardan standarda dönerse
+            if (SingletonBehaviour<TrainingManager>.instance.CurrentCharacter == CharacterType.Templar)
+                SingletonBehaviour<TrainingManager>.instance.ShieldUse -= 1;   // sadece templardan standarda dönerse
         }
         else if (index == 2)
         {
@@ -157,7 +158,8 @@ public class UITraining : SingletonBehaviour<UITraining>
             SingletonBehaviour<UITraining>.instance.ButtonArmors(8);
 
             ShieldImage2.gameObject.SetActive(false);
-            SingletonBehaviour<TrainingManager>.instance.ShieldUse -= 1;   // sadece templardan standarda dönerse
+            if (SingletonBehaviour<TrainingManager>.instance.CurrentCharacter == CharacterType.Templar)
+                SingletonBehaviour<TrainingManager>.instance.ShieldUse -= 1;   // sadece templardan standarda dönerse
         }
         else if (index == 3)
         {
