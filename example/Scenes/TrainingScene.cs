@@ -70,10 +70,10 @@ namespace Example
             health.maxValue = health.value = 100f;
             Kit.Set(manager, "samanHealthSlider", health);
             Kit.Set(manager, "shield", shield);
-            GameObject timer = Kit.Obj("ShieldTimer", (Transform)null, active: false);
-            Kit.Set(timer.AddComponent<ShieldTimer>(), "shieldSR", shieldSR);
-            Kit.Fill(timer.GetComponent<ShieldTimer>());
-            Kit.Set(manager, "shieldTimer", timer);
+            // At the root: the timer removes its parent when its time is up.
+            ShieldTimer timer = Kit.Obj("ShieldTimer", (Transform)null, active: false).AddComponent<ShieldTimer>();
+            Kit.Set(timer, "shieldSR", shieldSR);
+            Kit.Set(manager, "shieldTimer", Kit.Fill(timer).gameObject);
             Kit.Set(manager, "shieldWaitWarning", Kit.Obj("ShieldWaitWarning", canvas, active: false));
             Kit.Fill(manager);
         }
