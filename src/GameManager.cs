@@ -174,7 +174,6 @@ public class GameManager : SingletonBehaviour<GameManager>
 				yield return new WaitForSeconds (3f);
 				isGamePaused = false;
 				LoadState ();
-				EncryptedPlayerPrefs.SetInt ("StateReturn", 0);
 			}
 		}
 
@@ -186,6 +185,9 @@ public class GameManager : SingletonBehaviour<GameManager>
 		// Waits one frame so the restored state is in place before the first wave is spawned.
 		yield return null;
 		InstantiateActiveEnemies ();
+		if (!SingletonBehaviour<InventoryController>.instance.CampaignMode) {
+			EncryptedPlayerPrefs.SetInt ("StateReturn", 0);
+		}
 		// A gift is dropped every 10 seconds; _GameOver cancels this and _ContinueGame starts it
 		// again, so the two must stay paired or gifts double up.
 		InvokeRepeating ("InstantiateGift", 10f, 10f);
