@@ -1,5 +1,5 @@
-// Stand-in for the Unity Ads service (UnityEngine.Advertisements): an ad is always ready and every
-// ad shown is reported as watched to the end.
+// Stand-in for the Unity Ads service (UnityEngine.Advertisements): an ad is ready and every ad shown
+// is reported as watched to the end, unless a test's own call to ReadyForTests says otherwise.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -13,7 +13,12 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
-        public static bool IsReady(string placementId) => true;
+        static bool ready = true;
+
+        /// <summary>For tests only: whether an ad is ready.</summary>
+        public static void ReadyForTests(bool isReady) => ready = isReady;
+
+        public static bool IsReady(string placementId) => ready;
 
         public static void Show(string placementId, ShowOptions options)
         {
