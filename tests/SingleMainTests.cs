@@ -130,6 +130,16 @@ public class SingleMainTests : TestHost
     }
 
     [Fact]
+    public void ALuckyKillPaysTwoDiamonds()
+    {
+        Open(66);
+        Do($"trigger EnemyGreen(Clone)/head {Loaded()}");
+        Engine.Run(2f);
+        Assert.Equal("2", Text("Canvas/DiamondsText"));
+        Assert.Equal("0", Text("Canvas/CoinsText"));
+    }
+
+    [Fact]
     public void EnemyArrowWaitsThrowsAfterTheBowAnimationAndStrikesThePlayersPart()
     {
         Open(5);
@@ -377,6 +387,7 @@ public class SingleMainTests : TestHost
         Own("Templar", "CurrentCharacter", (int)CharacterType.Templar);
         Own("Long", "CurrentShield", (int)ShieldType.Long);
         Open(18);
+        Assert.True(Shown("Canvas/ShieldIcon2"));
         Do("touch 4 0");
         Assert.False(Shown("Canvas/ShieldIcon2"));
         Engine.Run(2.1f);
@@ -391,7 +402,7 @@ public class SingleMainTests : TestHost
     }
 
     [Fact]
-    public void APotionComesOnlyWhenHurtAndHealsAndAShotHelmetIsWorn()
+    public void WhenHurtAndBareHeadedAShotPotionHealsAndAShotHelmetIsWorn()
     {
         Open(5);
         Do("trigger Player/body1 EnemyArrow(Clone)");
