@@ -188,10 +188,14 @@ public class SingleMainTests : TestHost
     }
 
     [Fact]
-    public void GiftsDropAboveTheRightmostEnemyAndAShotOnePays()
+    public void GiftsDropAboveTheRightmostEnemyOnlyAsNeededAndAShotCoinCasePays()
     {
         Open(7);
-        Engine.Run(10f);
+        for (int drop = 0; drop < 3; drop++)
+        {
+            Engine.Run(10f);
+            Assert.Equal("CoinCase(Clone)", All<PotionTimer>().Single().transform.parent.name);
+        }
         GameObject gift = GameObject.Find("CoinCase(Clone)");
         Vector3 enemy = GameObject.FindGameObjectWithTag("Enemy").transform.position;
         Assert.Equal(enemy + new Vector3(0f, 2.7f, 0f), gift.transform.position);
