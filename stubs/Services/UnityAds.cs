@@ -1,5 +1,5 @@
-// Stand-in for the Unity Ads service (UnityEngine.Advertisements): an ad is ready and every ad shown
-// is reported as watched to the end, unless a test's own call to ReadyForTests says otherwise.
+// Stand-in for the Unity Ads service (UnityEngine.Advertisements): an ad is ready unless a test's own
+// call to ReadyForTests says otherwise, and every ad shown is reported as watched to the end.
 using System;
 
 namespace UnityEngine.Advertisements
