@@ -1,6 +1,8 @@
 // Stand-in for Photon PUN, the multiplayer networking SDK. A game's server is not rebuilt here:
 // connecting succeeds and there is never another player, so a random join fails, a created room
-// holds only this player, an RPC to others reaches nobody and one to all runs the local method.
+// (or offline mode's room) holds only this player, an RPC to others reaches nobody and one to all
+// runs the local method. Callbacks (OnConnectedToMaster, OnPhotonRandomJoinFailed, OnJoinedRoom)
+// reach every active script at once; Instantiate copies the prefab registered under that name.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -47,6 +49,11 @@ public sealed class PhotonView : UnityEngine.MonoBehaviour
     }
 }
 
+public sealed class RoomOptions
+{
+    public byte MaxPlayers;
+}
+
 public sealed class Room
 {
     public string Name { get; }
@@ -64,7 +71,34 @@ public static class PhotonNetwork
     public static Room room { get; private set; }
     public static bool inRoom => room != null;
 
+    public static void ConnectUsingSettings(string gameVersion)
+    {
+        connected = true;
+        Callback("OnConnectedToMaster");
+    }
+
+    public static void Disconnect()
+    {
+        connected = false;
+        room = null;
+    }
+
+    /// <summary>Nobody else has a room to join.</summary>
+    public static void JoinRandomRoom() => Callback("OnPhotonRandomJoinFailed");
+
+    public static void CreateRoom(string roomName, RoomOptions roomOptions = null)
+    {
+        room = new Room(roomName ?? Guid.NewGuid().ToString());
+        Callback("OnJoinedRoom");
+    }
+
     public static void LeaveRoom() => room = null;
+
+    static void Callback(string name)
+    {
+        foreach (UnityEngine.MonoBehaviour b in UnityEngine.Object.FindObjectsOfType(typeof(UnityEngine.MonoBehaviour)))
+            b.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null)?.Invoke(b, null);
+    }
 
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)
     {
