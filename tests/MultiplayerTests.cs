@@ -5,6 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
+/// <summary>Multiplayer on the Photon stand-in: the lobby, and matches against the bot.</summary>
 public class MultiplayerTests : TestHost
 {
     static MultiGameContPhoton Game => MultiGameContPhoton.instance;
@@ -15,39 +16,121 @@ public class MultiplayerTests : TestHost
     static float Health(string side) => Kit.Get<Slider>(Game, side + "HealthSlider").value;
 
     /// <summary>From the lobby to a bot match whose countdown is over and whose bot stands.</summary>
-    static void BotMatch(int seed)
+    static void BotMatch(int seed, ArrowType arrow = ArrowType.Standard)
     {
         Random.InitState(seed);
         Boot("Lobby");
+        InventoryController.instance.ArrowBought(arrow);
         Engine.Run(5.7f);
     }
 
-    /// <summary>Waits for the next arrow, drags it up and to the right, and gives the thrown arrow.</summary>
+    /// <summary>Waits for the next arrow, drags it up and to the right and gives the thrown arrow.</summary>
     static GameObject Shoot()
     {
         Engine.Run(1.1f);
         Do("drag -2 0 -3.5 -0.5");
+        Engine.Frame();
         return Object.FindObjectsOfType(typeof(ArrowMovementPhoton)).Cast<ArrowMovementPhoton>().Last(a => a.isThrown).gameObject;
+    }
+
+    /// <summary>Runs frames until the bot has an arrow aiming (or flying).</summary>
+    static GameObject BotArrow(bool flying)
+    {
+        for (int i = 0; i < 300; i++, Engine.Frame())
+        {
+            BotArrowMovement arrow = Object.FindObjectsOfType(typeof(BotArrowMovement)).Cast<BotArrowMovement>()
+                .LastOrDefault(a => a.isThrown == flying && a.GetComponent<Rigidbody2D>().isKinematic != flying);
+            if (arrow != null) return arrow.gameObject;
+        }
+        return null;
     }
 
     static void Hit(GameObject arrow, GameObject target, string part) => Do("trigger " + arrow.name + " " + target.name + "/" + part);
 
     [Fact]
-    public void MultiplayerFromMainMenuStartsABotMatchWhenNobodyJoins()
+    public void MultiplayerFromMainMenuFindsNoOpponentAndStartsABotMatch()
     {
         Random.InitState(1);
         Boot("MainMenu");
+        InventoryController inventory = InventoryController.instance;
+        inventory.MultiAvailableBotNames.Clear();
         Do("click IUMainMenu.ButtonMultiGame");
         Engine.Run(1f);
         Assert.Equal("Lobby", Active);
         Engine.Run(1.3f);
 
-        InventoryController inventory = InventoryController.instance;
         Assert.Equal("MultiMain", Active);
         Assert.True(inventory.MultiPlayWithBot);
         Assert.True(PhotonNetwork.offlineMode && PhotonNetwork.inRoom);
+        Assert.Equal(Kit.Get<string[]>(inventory, "multiBotNames").Length - 1, inventory.MultiAvailableBotNames.Count);
         Assert.DoesNotContain(inventory.MultiEnemyName, inventory.MultiAvailableBotNames);
         int[] counts = { Kit.Count<BowType>(), Kit.Count<HelmetType>(), Kit.Count<ArmorType>(), Kit.Count<ArrowType>(), Kit.Count<ShieldType>() };
-        Assert.All(inventory.MultiBotItems.Zip(counts), p => Assert.InRange(p.First, 0, p.Second - 1));
+        Assert.All(inventory.MultiBotItems.Zip(counts), item => Assert.InRange(item.First, 0, item.Second - 1));
+    }
+
+    [Fact]
+    public void MatchCountsDownThenDrawsBothSidesAndMirrorsTheBot()
+    {
+        Random.InitState(2);
+        EncryptedPlayerPrefs.SetString("MultiPlayerName", "robin");
+        Boot("Lobby");
+        Engine.Run(2.3f);
+        Assert.False(PhotonNetwork.isMessageQueueRunning);
+        Engine.Run(0.1f);
+        Assert.Equal("3", Text("countDownText"));
+        Engine.Run(2f);
+        Assert.Equal("1", Text("countDownText"));
+        Assert.False(Enemy.activeSelf);
+        Engine.Run(1.3f);
+
+        int[] bot = InventoryController.instance.MultiBotItems;
+        Assert.True(PhotonNetwork.isMessageQueueRunning && Enemy.activeSelf);
+        Assert.InRange(Player.transform.position.x, -6f, -3f);
+        Assert.InRange(Enemy.transform.position.x, 3.3f, 6.3f);
+        Assert.Equal("robin", Text("playerNameText"));
+        Assert.Equal(InventoryController.instance.MultiEnemyName, Text("enemyNameText"));
+        Assert.Equal("helmetSprites0", Player.transform.Find("head/helmet").GetComponent<SpriteRenderer>().sprite.name);
+        Assert.Equal("enemyHelmetSprites" + bot[1], Enemy.transform.Find("head/helmet").GetComponent<SpriteRenderer>().sprite.name);
+        Assert.Equal("enemyArmorSprites" + bot[2], Enemy.transform.Find("body").GetComponent<SpriteRenderer>().sprite.name);
+    }
+
+    [Fact]
+    public void DraggedArrowFliesWithTheDragsForceAndItsHitsHurtTheEnemy()
+    {
+        BotMatch(3);
+        GameObject arrow = Shoot();
+        Vector2 velocity = arrow.GetComponent<Rigidbody2D>().velocity;
+        Assert.InRange(velocity.magnitude, 19f, 21f);
+        Assert.InRange(velocity.y / velocity.x, 0.25f, 0.35f);
+        Assert.InRange(Game.PlayerHead.transform.eulerAngles.z, 8f, 11f);
+
+        Hit(arrow, Enemy, "body");
+        Assert.Equal(50f, Health("enemy"));
+        Assert.True(arrow.GetComponent<Rigidbody2D>().isKinematic);
+        Hit(Shoot(), Enemy, "legLowerLeft");
+        Assert.Equal(16f, Health("enemy"));
+        Hit(Shoot(), Enemy, "head");
+        Assert.Equal("1", Text("playerScoreText"));
+    }
+
+    [Fact]
+    public void BotAimsAtTheHeadFiresAndItsHitsHurtThePlayer()
+    {
+        BotMatch(4);
+        GameObject aiming = BotArrow(false);
+        Vector3 aim = Game.PlayerHead.transform.position + new Vector3(0f, 1.8f, 0f) - aiming.transform.position;
+        float ideal = (float)(System.Math.Atan2(-aim.y, -aim.x) * 180 / System.Math.PI);
+        Engine.Frame();
+        Assert.InRange((Game.EnemyBow.transform.eulerAngles.z - ideal + 540f) % 360f - 180f, -5f, 5f);
+        GameObject arrow = BotArrow(true);
+        Engine.Frame();
+        Assert.True(arrow.GetComponent<Rigidbody2D>().velocity.x < 0f);
+
+        Hit(arrow, Player, "body1");
+        Assert.Equal(50f, Health("player"));
+        Hit(BotArrow(true), Player, "legLowerRight");
+        Assert.Equal(16f, Health("player"));
+        Hit(BotArrow(true), Player, "head");
+        Assert.Equal("1", Text("enemyScoreText"));
     }
 }
