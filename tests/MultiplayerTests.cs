@@ -47,6 +47,16 @@ public class MultiplayerTests : TestHost
 
     static void Hit(GameObject arrow, GameObject target, string part) => Do("trigger " + arrow.name + " " + target.name + "/" + part);
 
+    /// <summary>Head shots by the player on the enemy, or by the bot on the player, each round to its end.</summary>
+    static void Kill(bool enemy, int times)
+    {
+        for (int i = 0; i < times; i++)
+        {
+            Hit(enemy ? Shoot() : BotArrow(true), enemy ? Enemy : Player, "head");
+            Engine.Run(2.1f);
+        }
+    }
+
     [Fact]
     public void MultiplayerFromMainMenuFindsNoOpponentAndStartsABotMatch()
     {
@@ -132,5 +142,105 @@ public class MultiplayerTests : TestHost
         Assert.Equal(16f, Health("player"));
         Hit(BotArrow(true), Player, "head");
         Assert.Equal("1", Text("enemyScoreText"));
+    }
+
+    [Fact]
+    public void RoundsRebuildBothSidesAndTheTenthKillWins()
+    {
+        BotMatch(5);
+        int coins = EncryptedPlayerPrefs.GetInt("CoinCount", 0);
+        Vector3 enemyAt = Enemy.transform.position, playerAt = Player.transform.position;
+        Hit(Shoot(), Enemy, "head");
+        Engine.Run(0.5f);
+        Assert.False(Enemy.transform.Find("body").GetComponent<Rigidbody2D>().isKinematic);
+        Engine.Run(1.6f);
+        Assert.True(Enemy.activeSelf);
+        Assert.NotEqual(enemyAt, Enemy.transform.position);
+        Assert.NotEqual(playerAt, Player.transform.position);
+
+        Kill(true, 9);
+        Assert.Equal("10", Text("playerScoreText"));
+        Assert.Equal("You win!", Text("gameOverText"));
+        Assert.Equal("You earned coins: 300", Text("coinEarnedText"));
+        Assert.Equal(coins + 300, EncryptedPlayerPrefs.GetInt("CoinCount", 0));
+        Assert.Equal(10, EncryptedPlayerPrefs.GetInt("MultiTotalKills", 0));
+        Assert.InRange(EncryptedPlayerPrefs.GetInt("HoursPlayed", 0), 30, 50);
+    }
+
+    [Fact]
+    public void RematchTheBotAcceptsStartsANewMatchAndHomeLeavesIt()
+    {
+        BotMatch(6);
+        Kill(true, 10);
+        MultiGameContPhoton ended = Game;
+        Random.InitState(3);
+        Do("click MultiGameContPhoton.ButtonRematchTick");
+        Assert.Equal("Waiting for the opponent to answer...", Text("gameOverText"));
+        Engine.Run(3.1f);
+        Assert.NotSame(ended, Game);
+        Assert.Equal("MultiMain", Active);
+
+        Do("key Escape");
+        Do("click MultiGameContPhoton.ButtonSureLeaveScreenNo");
+        Assert.False(Kit.Get<GameObject>(Game, "sureLeaveScreen").activeSelf);
+        EncryptedPlayerPrefs.SetInt("ShowAd", 1);
+        Do("click MultiGameContPhoton.ButtonHome");
+        Assert.Contains("interstitial shown", Output(() => Do("click MultiGameContPhoton.ButtonSureLeaveScreenYes")));
+        Engine.Run(1.1f);
+        Assert.Equal("Lobby", Active);
+    }
+
+    [Fact]
+    public void LossPaysNothingRefusedRematchGoesToLobbyAndADrawPaysHundred()
+    {
+        BotMatch(7);
+        int coins = EncryptedPlayerPrefs.GetInt("CoinCount", 0);
+        Kill(false, 10);
+        Assert.Equal("You lose!", Text("gameOverText"));
+        Assert.Equal("Revenge", Text("rematchText"));
+        Assert.Equal(10, EncryptedPlayerPrefs.GetInt("MultiTotalDeaths", 0));
+        Random.InitState(1);
+        Do("click MultiGameContPhoton.ButtonRematchTick");
+        Engine.Run(3.1f);
+        Assert.Equal("Your opponent ran away!", Text("gameOverText"));
+        for (int i = 0; i < 200 && Active == "MultiMain"; i++) Engine.Frame();
+        Assert.Equal("Lobby", Active);
+
+        Engine.Run(5.5f);
+        for (int i = 0; i < 9; i++) { Kill(true, 1); Kill(false, 1); }
+        GameObject arrow = Shoot();
+        Hit(BotArrow(true), Player, "head");
+        Hit(arrow, Enemy, "head");
+        Engine.Run(2.1f);
+        Assert.Equal("Draw", Text("gameOverText"));
+        Assert.Equal(coins + 100, EncryptedPlayerPrefs.GetInt("CoinCount", 0));
+    }
+
+    [Fact]
+    public void StrongArrowsPassThroughAndCountOnce()
+    {
+        BotMatch(10, ArrowType.Strong);
+        Assert.Equal(ArrowType.Strong, BotController.instance.BotArrowType);
+
+        GameObject arrow = Shoot();
+        Hit(arrow, Enemy, "body");
+        Hit(arrow, Enemy, "legLowerLeft");
+        Assert.Equal(50f, Health("enemy"));
+        Assert.False(arrow.GetComponent<Rigidbody2D>().isKinematic);
+        GameObject botArrow = BotArrow(true);
+        Hit(botArrow, Player, "body1");
+        Hit(botArrow, Player, "legLowerLeft");
+        Assert.Equal(50f, Health("player"));
+        Assert.False(botArrow.GetComponent<Rigidbody2D>().isKinematic);
+    }
+
+    [Fact]
+    public void FlamedArrowBurnsOnAfterTheHit()
+    {
+        BotMatch(9, ArrowType.Flamed);
+        Hit(Shoot(), Enemy, "legLowerRight");
+        Assert.InRange(Health("enemy"), 64f, 66f);
+        Engine.Run(0.6f);
+        Assert.InRange(Health("enemy"), 54f, 57f);
     }
 }
