@@ -1130,6 +1130,7 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton> {
         for (int i = 0; i < 20; i++) {
             if (rematchRPCreceived) {
                 if (rematchAcceptedByEnemy) {
+                    PhotonNetwork.isMessageQueueRunning = false;
                     SceneManager.LoadScene("MultiMain");
                 } else {
                     gameOverText.text = LocalizationManager.Instance.GetText("COWARD_OPPONENT_MESSAGE");

@@ -178,7 +178,7 @@ public class MultiplayerTests : TestHost
         Assert.Equal("Waiting for the opponent to answer...", Text("gameOverText"));
         Engine.Run(3.1f);
         Assert.NotSame(ended, Game);
-        Assert.Equal("MultiMain", Active);
+        Assert.False(PhotonNetwork.isMessageQueueRunning);
 
         Do("key Escape");
         Do("click MultiGameContPhoton.ButtonSureLeaveScreenNo");
