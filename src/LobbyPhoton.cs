@@ -15,8 +15,10 @@ public class LobbyPhoton : SingletonBehaviourPhoton<LobbyPhoton> {
     [SerializeField] private float opponentWaitTime = 2f;
 
     void Start() {
-        // A bot match leaves offline mode on; the lobby looks for a real opponent first.
+        // A bot match leaves offline mode on, and a match left during its countdown leaves the
+        // message queue, which brings the callbacks below, stopped.
         PhotonNetwork.offlineMode = false;
+        PhotonNetwork.isMessageQueueRunning = true;
         PhotonNetwork.ConnectUsingSettings("1.0");
     }
 
