@@ -21,6 +21,7 @@ public class ArrowMovementPhoton : Photon.MonoBehaviour
 	private float trajectorySpeed;
 	private float startTime;
 	private float throwInterval;
+	private byte bowState;
 
 	void OnEnable()
 	{
@@ -79,7 +80,8 @@ public class ArrowMovementPhoton : Photon.MonoBehaviour
 				// Each pull stage is entered once: 10, 20 and 30 units of speed divide them.
 				trajectorySpeed = Vector3.Distance(touchStartPos, touchEndPos) * 20f;
 				byte stage = (byte)(trajectorySpeed > maxSpeed ? 4 : trajectorySpeed > bow3Speed ? 3 : trajectorySpeed > minSpeed ? 2 : 1);
-				if (game.BowState != stage) {
+				if (bowState != stage) {
+					bowState = stage;
 					if (stage == 4) {
 						game.BowPull4();
 					} else if (stage == 3) {

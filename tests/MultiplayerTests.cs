@@ -24,11 +24,16 @@ public class MultiplayerTests : TestHost
         Engine.Run(5.7f);
     }
 
-    /// <summary>Waits for the next arrow, drags it up and to the right and gives the thrown arrow.</summary>
+    /// <summary>Waits for the next arrow and drags it up and to the right.</summary>
     static GameObject Shoot()
     {
         Engine.Run(1.1f);
         Do("drag -2 0 -3.5 -0.5");
+        return Thrown();
+    }
+
+    static GameObject Thrown()
+    {
         Engine.Frame();
         return Object.FindObjectsOfType(typeof(ArrowMovementPhoton)).Cast<ArrowMovementPhoton>().Last(a => a.isThrown).gameObject;
     }
@@ -108,7 +113,17 @@ public class MultiplayerTests : TestHost
     public void DraggedArrowFliesWithTheDragsForceAndItsHitsHurtTheEnemy()
     {
         BotMatch(3);
-        GameObject arrow = Shoot();
+        Engine.Run(1.1f);
+        Vector2 from = Camera.main.WorldToScreenPoint(new Vector3(-2f, 0f)), to = Camera.main.WorldToScreenPoint(new Vector3(-3.5f, -0.5f));
+        Input.SetTouch(from, TouchPhase.Began);
+        Engine.Frame();
+        Input.SetTouch(to, TouchPhase.Moved);
+        Engine.Frame();
+        Assert.Equal(4, Game.BowState);
+        Assert.InRange(Game.PlayerBow.transform.eulerAngles.z, 18f, 19f);
+        Input.SetTouch(to, TouchPhase.Ended);
+        Engine.Frame();
+        GameObject arrow = Thrown();
         Vector2 velocity = arrow.GetComponent<Rigidbody2D>().velocity;
         Assert.InRange(velocity.magnitude, 19f, 21f);
         Assert.InRange(velocity.y / velocity.x, 0.25f, 0.35f);
