@@ -139,6 +139,16 @@ public class MultiplayerTests : TestHost
     }
 
     [Fact]
+    public void NewRoundsArrowIsNotThrownBeforeItIsDrawn()
+    {
+        BotMatch(11);
+        Hit(Shoot(), Enemy, "head");
+        for (int i = 0; i < 200 && !Kit.Get<GameObject>(Game, "activeArrow"); i++) Engine.Frame();
+        Do("drag -2 0 -3.5 -0.5");
+        Assert.False(Kit.Get<GameObject>(Game, "activeArrow").GetComponent<ArrowMovementPhoton>().isThrown);
+    }
+
+    [Fact]
     public void BotAimsAtTheHeadFiresAndItsHitsHurtThePlayer()
     {
         BotMatch(4);
