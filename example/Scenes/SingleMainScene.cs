@@ -69,8 +69,7 @@ namespace Example
                 "enemyGreen", Enemy("EnemyGreen", EnemyType.Green), "enemyYellow", Enemy("EnemyYellow", EnemyType.Yellow),
                 "enemyRed", Enemy("EnemyRed", EnemyType.Red), "enemyJanissary", Enemy("EnemyJanissary", EnemyType.Janissary),
                 "enemyBogatyr", Enemy("EnemyBogatyr", EnemyType.Bogatyr), "enemyTemplar", Enemy("EnemyTemplar", EnemyType.Templar),
-                // The dragon boss, which the code never spawns: a blank placeholder for the campaign to build.
-                "enemyDragon", Kit.Prefab("EnemyDragon"),
+                "enemyDragon", Dragon(),
                 "enemyArrowStatePrefab", Arrow<EnemyArrowStateMovement>("EnemyArrowState", "EnemyArrow"),
                 "arrowPrefabs", arrows, "playerArrowColl", arrows[0].GetComponent<Collider2D>(), "enemyArrowColl", enemyArrow.GetComponent<Collider2D>(),
                 "playerBowPrefabs", new[] { Bow(Kit.Prefab("BowStage1")), Bow(Kit.Prefab("BowStage2")), Bow(Kit.Prefab("BowStage3")), Bow(Kit.Prefab("BowStage4")), Bow(Kit.Prefab("BowShieldUp")) },
@@ -187,6 +186,31 @@ namespace Example
             Kit.Add<PotionTimer>(Kit.Obj("timer", gift));
             if (tag == "HelmetPrefab") gift.AddComponent<HelmetScript>();
             return gift;
+        }
+
+        /// <summary>The dragon boss, which the code never spawns (a scene holds it): its body with the
+        /// limbs its death turns, the head with the neck (three levels down) and the mouth its flames
+        /// leave from, an animator, and the health slider it shows.</summary>
+        static GameObject Dragon()
+        {
+            GameObject dragon = Kit.Prefab("EnemyDragon", "Enemy");
+            dragon.transform.position = new Vector3(6f, -2f, 0f);
+            dragon.AddComponent<Animator>();
+            GameObject body = Part(Kit.Obj("body", dragon), 1.5f);
+            body.AddComponent<DragonBodyCollide>();
+            foreach (string limb in new[] { "arm_right", "arm_left", "wing_right", "wing_left", "foot_right", "foot_left", "tail_point" })
+                Part(Kit.Obj(limb, body)).AddComponent<DragonBodyCollide>();
+            GameObject head = Drawn(Kit.Obj("head", body));
+            head.transform.localPosition = new Vector3(-1.5f, 4f, 0f);
+            Part(Kit.Obj("neck", head), -1f).AddComponent<DragonNeckCollide>();
+            Transform mouth = Kit.Obj("mouth", head).transform;
+            mouth.localPosition = new Vector3(-1f, 1f, 0f);
+            GameObject flame = Drawn(Kit.Prefab("DragonFlame"));
+            flame.AddComponent<Rigidbody2D>().gravityScale = 0f;
+            flame.AddComponent<CircleCollider2D>();
+            flame.AddComponent<DragonFlameMovement>();
+            Set(dragon.AddComponent<DragonBehaviour>(), "flamePrefab", flame, "flameStartPoint", mouth, "healthSliderPrefab", healthSlider);
+            return dragon;
         }
 
         /// <summary>An enemy: its parts, the arms and platform its fall shows and hides, its bow, and
