@@ -914,7 +914,7 @@ public class GameManager : SingletonBehaviour<GameManager>
 		int sRand = GetRandomSpawnPointIndex ();
 		// While a saved match is being restored, enemies take the saved spawn indexes in order
 		// instead of random ones, so they reappear where they were.
-		if (EncryptedPlayerPrefs.GetInt ("StateReturn", 0) == 1 && loadSPIs.Count > 0) {
+		if (loadSPIs.Count > 0) {
 			sRand = loadSPIs [0];
 			loadSPIs.RemoveAt (0);
 		}
