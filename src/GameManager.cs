@@ -166,14 +166,15 @@ public class GameManager : SingletonBehaviour<GameManager>
 
 		} else {
 			// Endless mode waits out the countdown before LoadState, so restored enemy arrows are
-			// spawned only when play resumes. StateReturn is cleared after enemies are placed
-			// further down, since InstantiateEnemy reads it.
+			// spawned only when play resumes. The saved spawn indexes LoadState reads are used by
+			// InstantiateEnemy further down, so StateReturn can be cleared here.
 			if (EncryptedPlayerPrefs.GetInt ("StateReturn", 0) == 1) {
 				StartCoroutine (_Anim321 ());
 				isGamePaused = true;
 				yield return new WaitForSeconds (3f);
 				isGamePaused = false;
 				LoadState ();
+				EncryptedPlayerPrefs.SetInt ("StateReturn", 0);
 			}
 		}
 
@@ -185,9 +186,6 @@ public class GameManager : SingletonBehaviour<GameManager>
 		// Waits one frame so the restored state is in place before the first wave is spawned.
 		yield return null;
 		InstantiateActiveEnemies ();
-		if (!SingletonBehaviour<InventoryController>.instance.CampaignMode) {
-			EncryptedPlayerPrefs.SetInt ("StateReturn", 0);
-		}
 		// A gift is dropped every 10 seconds; _GameOver cancels this and _ContinueGame starts it
 		// again, so the two must stay paired or gifts double up.
 		InvokeRepeating ("InstantiateGift", 10f, 10f);
