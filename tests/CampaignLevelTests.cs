@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Example;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -10,7 +9,6 @@ public class CampaignLevelTests : TestHost
 {
     static GameManager Game => GameManager.instance;
     static int Health => Kit.Get<int>(Game, "playerHealth");
-    static string Active => SceneManager.GetActiveScene().name;
     static GameObject Find(string path) => GameObject.Find("Canvas/" + path);
     static string Text(string path) => Find(path).GetComponent<Text>().text;
     static string[] Enemies() => GameObject.FindGameObjectsWithTag("Enemy").Select(e => e.name).OrderBy(n => n).ToArray();

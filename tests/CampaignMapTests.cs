@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -134,16 +133,16 @@ public class CampaignMapTests : TestHost
         Progress(3, 2);
         Boot("CampaignMap");
         Do("click UICampaignMap.ButtonLevel 3");
-        Assert.Equal("SingleMain", SceneManager.GetActiveScene().name);
+        Assert.Equal("SingleMain", Active);
         Assert.True(InventoryController.instance.CampaignMode);
         Assert.Equal(3, InventoryController.instance.CampaignLevel);
 
         Engine.LoadScene("CampaignMap");
         Do("wait 0.1");
         Do("click UICampaignMap.ButtonLevel 1");
-        Assert.Equal("CampaignMap", SceneManager.GetActiveScene().name);
+        Assert.Equal("CampaignMap", Active);
         Do("click UICampaignMap.ButtonFightAgainYes 1");
-        Assert.Equal("SingleMain", SceneManager.GetActiveScene().name);
+        Assert.Equal("SingleMain", Active);
         Assert.Equal(1, InventoryController.instance.CampaignLevel);
     }
 }

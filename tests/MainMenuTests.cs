@@ -7,7 +7,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -47,11 +46,11 @@ public class MainMenuTests : TestHost
             Engine.Frame();
             System.Threading.Thread.Sleep(20);
         }
-        Assert.Equal("Splash", SceneManager.GetActiveScene().name);
+        Assert.Equal("Splash", Active);
         Assert.False(FirebaseController.instance.BannerAdValue);
         Assert.True(FirebaseController.instance.InterstitialAfterGameoverValue);
         Engine.Run(3f);
-        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.Equal("MainMenu", Active);
     }
 
     [Fact]
@@ -107,11 +106,11 @@ public class MainMenuTests : TestHost
         InventoryController.instance.CampaignMode = true;
         InventoryController.instance.ShopReturnCategory = 3;
         Do("click IUMainMenu.ButtonShop");
-        Assert.Equal("Shop", SceneManager.GetActiveScene().name);
+        Assert.Equal("Shop", Active);
         Assert.Equal(0, InventoryController.instance.ShopReturnCategory);
         Engine.LoadScene("MainMenu");
         Assert.Contains("[Sound] buttonClick", Output(() => { Do("click IUMainMenu.ButtonSingleGame"); Do("wait 0.1"); }));
-        Assert.Equal("SingleMain", SceneManager.GetActiveScene().name);
+        Assert.Equal("SingleMain", Active);
         Assert.False(InventoryController.instance.CampaignMode);
     }
 

@@ -1,7 +1,6 @@
 using System.Linq;
 using Example;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -11,7 +10,6 @@ public class MultiplayerTests : TestHost
     static MultiGameContPhoton Game => MultiGameContPhoton.instance;
     static GameObject Enemy => Kit.Get<GameObject>(Game, "enemy");
     static GameObject Player => Kit.Get<GameObject>(Game, "player");
-    static string Active => SceneManager.GetActiveScene().name;
     static string Text(string field) => Kit.Get<Text>(Game, field).text;
     static float Health(string side) => Kit.Get<Slider>(Game, side + "HealthSlider").value;
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class ShopTrainingProfileTests : TestHost
@@ -29,7 +28,7 @@ public class ShopTrainingProfileTests : TestHost
 
         Load("UIShop.ButtonTryArmor 1");
         Load("UITraining.ButtonShop");
-        Assert.Equal("Shop", SceneManager.GetActiveScene().name);
+        Assert.Equal("Shop", Active);
         Assert.True(Shown("Canvas/Armors/Armor1"));
         Assert.False(Shown("Canvas/Characters"));
     }
@@ -206,6 +205,6 @@ public class ShopTrainingProfileTests : TestHost
         Assert.Equal(BowType.Standard, Inventory.CurrentBow);
 
         Load("UIProfile.ButtonHome");
-        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.Equal("MainMenu", Active);
     }
 }

@@ -289,9 +289,9 @@ public class SingleMainTests : TestHost
         Assert.False(Game.IsGamePaused || Shown("Canvas/IAPPanel"));
 
         Assert.Contains("[Admob] interstitial shown", Output(() => Do("click UIMain.ButtonRestart")));
-        Assert.Equal("SingleMain", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal("SingleMain", Active);
         Do("key Escape");
-        Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal("MainMenu", Active);
         Assert.Equal(1, EncryptedPlayerPrefs.GetInt("StateReturn", 0));
     }
 

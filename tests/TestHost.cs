@@ -38,6 +38,9 @@ public abstract class TestHost
         Engine.Frame();
     }
 
+    /// <summary>The name of the active scene.</summary>
+    protected static string Active => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+
     /// <summary>Runs one typed command, as the example takes it.</summary>
     protected static void Do(string command) => Commands.Execute(command);
 

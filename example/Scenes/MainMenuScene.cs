@@ -55,13 +55,13 @@ namespace Example
         /// <summary>The purchase panel, as each scene that sells diamonds has it.</summary>
         public static GameObject IAPPanel(GameObject panel)
         {
-            IAPPanelScript script = Kit.Add<IAPPanelScript>(panel);
+            Kit.Add<IAPPanelScript>(panel);
             foreach (string pack in new[] { "90", "500", "1200", "2500", "6500", "14000" })
             {
                 GameObject button = Kit.Obj("Buy" + pack, panel);
                 Kit.Obj("Icon", button).AddComponent<IAPButtonAnimation>();
             }
-            return script.gameObject;
+            return panel;
         }
 
         /// <summary>A coin or diamond that flies to its counter.</summary>

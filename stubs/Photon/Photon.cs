@@ -56,39 +56,28 @@ public sealed class RoomOptions
 
 public sealed class Room
 {
-    public string Name { get; }
     public int PlayerCount { get; set; } = 1;
     public bool IsVisible { get; set; } = true;
-    public Room(string name) { Name = name; }
 }
 
 public static class PhotonNetwork
 {
-    public static bool connected { get; private set; }
     public static bool offlineMode { get; set; }
     public static bool isMessageQueueRunning { get; set; } = true;
     public static float BackgroundTimeout { get; set; } = 60f;
     public static Room room { get; private set; }
     public static bool inRoom => room != null;
 
-    public static void ConnectUsingSettings(string gameVersion)
-    {
-        connected = true;
-        Callback("OnConnectedToMaster");
-    }
+    public static void ConnectUsingSettings(string gameVersion) => Callback("OnConnectedToMaster");
 
-    public static void Disconnect()
-    {
-        connected = false;
-        room = null;
-    }
+    public static void Disconnect() => room = null;
 
     /// <summary>Nobody else has a room to join.</summary>
     public static void JoinRandomRoom() => Callback("OnPhotonRandomJoinFailed");
 
     public static void CreateRoom(string roomName, RoomOptions roomOptions = null)
     {
-        room = new Room(roomName ?? Guid.NewGuid().ToString());
+        room = new Room();
         Callback("OnJoinedRoom");
     }
 
@@ -97,7 +86,7 @@ public static class PhotonNetwork
     static void Callback(string name)
     {
         foreach (UnityEngine.MonoBehaviour b in UnityEngine.Object.FindObjectsOfType(typeof(UnityEngine.MonoBehaviour)))
-            b.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null)?.Invoke(b, null);
+            Engine.Call(b, name, null);
     }
 
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)

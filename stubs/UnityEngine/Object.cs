@@ -84,8 +84,6 @@ namespace UnityEngine
             if (was != now && IsLive && !Engine.building) Engine.HierarchyActiveChanged(this, now);
         }
 
-        public bool CompareTag(string t) => tag == t;
-
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
@@ -128,14 +126,14 @@ namespace UnityEngine
         public static GameObject Find(string path)
         {
             string[] parts = path.TrimStart('/').Split('/');
-            foreach (GameObject g in Engine.SceneObjects())
-            {
-                if (g.transform.parent != null || g.name != parts[0] || !g.activeInHierarchy && parts.Length == 1) continue;
-                Transform t = parts.Length == 1 ? g.transform : g.transform.Find(string.Join("/", parts.Skip(1)));
-                if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-            }
             if (parts.Length == 1)
                 return Engine.SceneObjects().FirstOrDefault(g => g.name == path && g.activeInHierarchy);
+            foreach (GameObject g in Engine.SceneObjects())
+            {
+                if (g.transform.parent != null || g.name != parts[0]) continue;
+                Transform t = g.transform.Find(string.Join("/", parts.Skip(1)));
+                if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+            }
             return null;
         }
 
@@ -153,10 +151,8 @@ namespace UnityEngine
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public bool CompareTag(string t) => gameObject.tag == t;
         public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
     }
 
@@ -174,7 +170,6 @@ namespace UnityEngine
                     Engine.Call(this, value ? "OnEnable" : "OnDisable", null);
             }
         }
-        public bool isActiveAndEnabled => isEnabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -189,11 +184,6 @@ namespace UnityEngine
             return c;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null) routine.done = true;
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in coroutines) c.done = true;
@@ -205,8 +195,6 @@ namespace UnityEngine
             Engine.invokes.Add(new Engine.Invocation(this, methodName, Time.time + time, repeatRate));
         public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.target == this);
         public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.target == this && i.method == methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public sealed class Coroutine

@@ -210,8 +210,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") =>
             Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
 
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { dirty |= Values.Remove(key); }
         public static void DeleteAll() { Values.Clear(); dirty = true; Save(); }
 
         public static void Save()
