@@ -122,12 +122,12 @@ public class SoundController : SingletonBehaviour<SoundController>
         StartCoroutine(_PlaySound(arrowPenetrate, waitTime));
     }
 
-    public void PlayArrowFireIdleSound(float waitTime = 0f)
+    public void PlayArrowFireIdleSound(float waitTime)
     {
         StartCoroutine(_PlaySound(arrowFireSound, waitTime));
     }
 
-    public void PlayArrowCrackSound(float waitTime = 0f)
+    public void PlayArrowCrackSound(float waitTime)
     {
         StartCoroutine(_PlaySound(arrowCrack, waitTime));
     }
@@ -164,22 +164,22 @@ public class SoundController : SingletonBehaviour<SoundController>
         }
     }
 
-    public void PlayHitHeadSamanSound(float waitTime = 0f)
+    public void PlayHitHeadSamanSound(float waitTime)
     {
         StartCoroutine(_PlaySound(hitHeadSaman, waitTime));
     }
 
-    public void PlayHitBodySamanSound(float waitTime = 0f)
+    public void PlayHitBodySamanSound(float waitTime)
     {
         StartCoroutine(_PlaySound(hitBodySaman, waitTime));
     }
 
-    public void PlayHitLegSamanSound(float waitTime = 0f)
+    public void PlayHitLegSamanSound(float waitTime)
     {
         StartCoroutine(_PlaySound(hitLegSaman, waitTime));
     }
 
-    public void PlayDisappearSamanSound(float waitTime = 0f)
+    public void PlayDisappearSamanSound(float waitTime)
     {
         StartCoroutine(_PlaySound(disappearSaman, waitTime));
     }
@@ -229,7 +229,7 @@ public class SoundController : SingletonBehaviour<SoundController>
         StartCoroutine(_PlaySound(diamondSpend, waitTime));
     }
 
-    public void PlayMapCollectCoin(float waitTime = 0f)
+    public void PlayMapCollectCoin(float waitTime)
     {
         StartCoroutine(_PlaySound(mapCollectCoin, waitTime));
     }
@@ -254,7 +254,7 @@ public class SoundController : SingletonBehaviour<SoundController>
         StartCoroutine(_PlaySoundVictory(victory, waitTime));
     }
 
-    public void PlayCampaignVictorySound(float waitTime = 0f)
+    public void PlayCampaignVictorySound(float waitTime)
     {
         StartCoroutine(_PlaySoundVictory(campaignVictory, waitTime));
     }
@@ -269,17 +269,17 @@ public class SoundController : SingletonBehaviour<SoundController>
         StartCoroutine(_PlaySoundVictory(campaignDefeat, waitTime));
     }
 
-    public void PlayDragonFlameSound(float waitTime = 0f)
+    public void PlayDragonFlameSound(float waitTime)
     {
         StartCoroutine(_PlaySound(dragonFlame, waitTime));
     }
 
-    public void PlayDragonHeadshotSound(float waitTime = 0f)
+    public void PlayDragonHeadshotSound(float waitTime)
     {
         StartCoroutine(_PlaySound(dragonHeadshot, waitTime));
     }
 
-    public void PlayDragonDeathSound(float waitTime = 0f)
+    public void PlayDragonDeathSound(float waitTime)
     {
         StartCoroutine(_PlaySound(dragonDeath, waitTime));
     }

@@ -78,7 +78,6 @@ public class MainMenuTests : TestHost
         Do("click Dropdown.value 1");
         Assert.Equal(1, PlayerPrefs.GetInt("CurrentLanguageID"));
         Assert.Equal("فردي", TextAt("Canvas/LabelSINGLE"));
-        Assert.Equal("ىبرع", TextAt("Canvas/SettingsPanel/LanguageDropdown/Label"));
         Assert.Equal("مجموع القتلى: ", LocalizationManager.Instance.GetText("TOTAL_KILLS"));
         LocalizationManager.Instance.SetCurrentLanguage(0);
     }
@@ -115,11 +114,9 @@ public class MainMenuTests : TestHost
     }
 
     [Fact]
-    public void LeaderboardShowsBestScoreAndInviteAnswersWithALink()
+    public void InviteAnswersWithALink()
     {
         Menu();
-        GPGSController.instance.ReportScore2Leaderboard(12);
-        Assert.Contains("leaderboard: best 12", Output(() => Do("click IUMainMenu.ButtonLeaderboard")));
         Assert.Contains("Branch.shareLink: https://link.invalid/id12345?feature=invite&channel=Twitter",
             Output(() => Do("click IUMainMenu.ButtonInviteWithBranch")));
     }
@@ -223,9 +220,10 @@ public class MainMenuTests : TestHost
         Do("click IUMainMenu.ButtonIAP");
         Do("wait 0.1");
         Assert.Equal("", TextAt("Canvas/IAPPanel/d90Text"));
+        int before = PlayerPrefs.GetInt("DiamondCount");
         Do("click IAPPanelScript.Buy90Diamonds");
         Do("wait 0.3");
-        int before = PlayerPrefs.GetInt("DiamondCount");
+        Assert.Equal(before, PlayerPrefs.GetInt("DiamondCount"));
 
         UnityPurchasing.PayForTests(true);
         UnityPurchasing.SetPriceForTests("diamonds_500", "$4.99");

@@ -1,6 +1,6 @@
 // Replacement for SimpleFirebaseUnity, a REST client for the Firebase Realtime Database: a GET of
 // https://<host>/.json?<param>, parsed as JSON into a DataSnapshot and reported on the main thread
-// through OnGetSuccess or OnGetFailed. The FIREBASE_URL environment setting (e.g.
+// through OnGetSuccess; a request that fails reports nothing. The FIREBASE_URL environment setting (e.g.
 // http://127.0.0.1:8080) replaces https://<host>, so a run or a test can serve the data locally.
 using System;
 using System.Collections.Generic;
@@ -12,11 +12,6 @@ using UnityEngine;
 
 namespace SimpleFirebaseUnity
 {
-    public sealed class FirebaseError : Exception
-    {
-        public FirebaseError(string message) : base(message) { }
-    }
-
     public sealed class DataSnapshot
     {
         readonly object value;
@@ -52,7 +47,6 @@ namespace SimpleFirebaseUnity
         readonly string host;
 
         public event Action<Firebase, DataSnapshot> OnGetSuccess;
-        public event Action<Firebase, FirebaseError> OnGetFailed;
 
         Firebase(string host) { this.host = host; }
 
@@ -74,14 +68,12 @@ namespace SimpleFirebaseUnity
                 if (!request.IsCompleted) return;
                 Engine.Tick -= poll;
                 DataSnapshot snapshot = null;
-                string error = request.Exception?.GetBaseException().Message;
-                if (error == null)
+                if (request.IsCompletedSuccessfully)
                 {
                     try { snapshot = new DataSnapshot(request.Result); }
-                    catch (JsonException e) { error = e.Message; }
+                    catch (JsonException) { }
                 }
                 if (snapshot != null) OnGetSuccess?.Invoke(this, snapshot);
-                else OnGetFailed?.Invoke(this, new FirebaseError(error));
             };
             Engine.Tick += poll;
         }
