@@ -416,11 +416,11 @@ public class ArrowMovementTraining : MonoBehaviour
             rigidBody.AddForce(arrowDir * speed, ForceMode2D.Impulse);
         }
 
-        if (SingletonBehaviour<InventoryController>.instance.CurrentArrow == ArrowType.Standard)
+        if (SingletonBehaviour<TrainingManager>.instance.CurrentArrow == ArrowType.Standard)
         {
             SingletonBehaviour<SoundController>.instance.PlayArrowThrowSound();
         }
-        else if (SingletonBehaviour<InventoryController>.instance.CurrentArrow == ArrowType.Flamed)
+        else if (SingletonBehaviour<TrainingManager>.instance.CurrentArrow == ArrowType.Flamed)
         {
             SingletonBehaviour<SoundController>.instance.PlayArrowThrowFlamedSound();
         }

@@ -90,8 +90,8 @@ public class DailyRewardController : SingletonBehaviour<DailyRewardController>
 		int diamondReward = SetRewardDiamondCount();
 
 		coinRewardTexts [0].text = "" + coinReward;
-		coinRewardTexts [1].text = "" + (1000 * (day + 1));
-		coinRewardTexts [2].text = "" + (1000 * (day + 2));
+		coinRewardTexts [1].text = "" + Mathf.Min (1000 * day2, 15000);
+		coinRewardTexts [2].text = "" + Mathf.Min (1000 * day3, 15000);
 		diamondRewardTexts [0].text = "" + diamondReward;
 		diamondRewardTexts [1].text = "???";
 		diamondRewardTexts [2].text = "???";

@@ -505,9 +505,9 @@ public class GameManager : SingletonBehaviour<GameManager>
 
 	IEnumerator _PlayerHealthPotion ()
 	{		
-		// Health rises by 1 every 0.02s until it passes the slider maximum; from 50 of 100 that
+		// Health rises by 1 every 0.02s until it reaches the slider maximum; from 50 of 100 that
 		// takes about one second.
-		for (int i = playerHealth; i <= playerHealthSlider.maxValue; i++) {
+		for (int i = playerHealth; i < playerHealthSlider.maxValue; i++) {
 			playerHealth += 1;
 			yield return new WaitForSeconds(0.02f);
 		}
@@ -1195,6 +1195,7 @@ public class GameManager : SingletonBehaviour<GameManager>
 	public void GameOverScreenShow ()
 	{
 		continueScreen.SetActive (false);
+		x2CoinsScreen.SetActive (false);
 		gameoverScreen.SetActive (true);
 		int showAd = EncryptedPlayerPrefs.GetInt ("ShowAd", 0);
 		if (showAd == 1 && SingletonBehaviour<FirebaseController>.instance.BannerAdValue) {
@@ -1379,14 +1380,17 @@ public class GameManager : SingletonBehaviour<GameManager>
 		EncryptedPlayerPrefs.SetInt ("StatePlayerHealth", playerHealth);
 		EncryptedPlayerPrefs.SetInt ("StateCoinsEarned", coinsEarned);
 		EncryptedPlayerPrefs.SetFloat ("StateContCnt", continueCnt);
-		// Enemy i is saved under index i, so its slot comes back in the same order that
-		// InstantiateEnemy uses when loading.
+		// Live enemies are saved under consecutive indexes, so their slots come back in the same
+		// order that InstantiateEnemy uses when loading.
+		int enemyCnt = 0;
 		for (int i = 0; i < activeEnemies.Count; i++) {
-			
-			int sp = activeEnemies [i].GetComponent<EnemyBehaviour> ().SpawnPointIndex;
-			EncryptedPlayerPrefs.SetInt ("StateEnemy" + i + "SPI", sp);
+			if (activeEnemies [i] && activeEnemies [i].GetComponent<EnemyBehaviour> ()) {
+				int sp = activeEnemies [i].GetComponent<EnemyBehaviour> ().SpawnPointIndex;
+				EncryptedPlayerPrefs.SetInt ("StateEnemy" + enemyCnt + "SPI", sp);
+				enemyCnt += 1;
+			}
 		}
-		EncryptedPlayerPrefs.SetInt ("StateNumOfEnemies", activeEnemies.Count);
+		EncryptedPlayerPrefs.SetInt ("StateNumOfEnemies", enemyCnt);
 
 		GameObject[] eas = GameObject.FindGameObjectsWithTag ("EnemyArrow");
 		Debug.Log ("eas length:  " + eas.Length);
@@ -1439,15 +1443,17 @@ public class GameManager : SingletonBehaviour<GameManager>
 		EncryptedPlayerPrefs.SetInt ("StateCampaignPlayerHealth", playerHealth);
 		EncryptedPlayerPrefs.SetInt ("StateCampaignCoinsEarned", coinsEarned);
 		EncryptedPlayerPrefs.SetFloat ("StateCampaignContCnt", continueCnt);
+		// Destroyed enemies and those without EnemyBehaviour are skipped; the count is the number
+		// written.
+		int enemyCnt = 0;
 		for (int i = 0; i < activeEnemies.Count; i++) {
-			// Here destroyed enemies and those without EnemyBehaviour are skipped, but the count
-			// still includes them, so their keys keep older or default values.
 			if (activeEnemies [i] && activeEnemies [i].GetComponent<EnemyBehaviour> ()) {
 				int sp = activeEnemies [i].GetComponent<EnemyBehaviour> ().SpawnPointIndex;
-				EncryptedPlayerPrefs.SetInt ("StateCampaignEnemy" + i + "SPI", sp);
+				EncryptedPlayerPrefs.SetInt ("StateCampaignEnemy" + enemyCnt + "SPI", sp);
+				enemyCnt += 1;
 			}
 		}
-		EncryptedPlayerPrefs.SetInt ("StateCampaignNumOfEnemies", activeEnemies.Count);
+		EncryptedPlayerPrefs.SetInt ("StateCampaignNumOfEnemies", enemyCnt);
 
 		GameObject[] eas = GameObject.FindGameObjectsWithTag ("EnemyArrow");
 		Debug.Log ("eas length:  " + eas.Length);
@@ -1473,8 +1479,10 @@ public class GameManager : SingletonBehaviour<GameManager>
 		if (musicOn == 1) {
 			SingletonBehaviour<BGMusicController>.instance.VolumeOn ();
 		}
-		// Play time is added again here; GameOverScreenShow adds it too.
-		int ptime = (int)(Time.time - playTimeStart);
-		SingletonBehaviour<InventoryController>.instance.Add2HoursPlayed (ptime);
+		// A match that ended was counted by GameOverScreenShow or CampaignManager.LevelPassed.
+		if (!isGameOver) {
+			int ptime = (int)(Time.time - playTimeStart);
+			SingletonBehaviour<InventoryController>.instance.Add2HoursPlayed (ptime);
+		}
 	}
 }

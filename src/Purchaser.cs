@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 
 /// <summary>
-/// Diamond packs through Unity IAP. A processed purchase adds the pack's diamonds to DiamondCount
-/// and refreshes the open purchase panel's coin and diamond texts.
+/// Diamond packs through Unity IAP. A processed purchase adds the pack's diamonds to DiamondCount,
+/// turns ads off and refreshes the open purchase panel's coin and diamond texts.
 /// </summary>
 public class Purchaser : SingletonBehaviour<Purchaser>, IStoreListener
 {
@@ -72,6 +72,7 @@ public class Purchaser : SingletonBehaviour<Purchaser>, IStoreListener
 		foreach (int pack in diamondPacks) {
 			if (args.purchasedProduct.definition.id == ProductId(pack)) {
 				EncryptedPlayerPrefs.SetInt("DiamondCount", EncryptedPlayerPrefs.GetInt("DiamondCount", 0) + pack);
+				EncryptedPlayerPrefs.SetInt("ShowAd", 0);
 				SingletonBehaviour<SoundController>.instance.PlayDiamondBuy();
 				foreach (IAPPanelScript panel in FindObjectsOfType(typeof(IAPPanelScript)) as IAPPanelScript[]) {
 					panel.SetCoinText();

@@ -312,7 +312,7 @@ public class UIMain : SingletonBehaviour<UIMain>
             UnityAdsManager.instance.ShowRewardedAdCampaignVictory();
         }
         else
-            StartCoroutine(_CheckInternetPopupShow(true));
+            StartCoroutine(_CheckInternetPopupShow(false));
     }
 
     public void ButtonCampVictoryX2CoinsScreenNo()

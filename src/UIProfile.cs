@@ -110,12 +110,11 @@ public class UIProfile : SingletonBehaviour<UIProfile>
 		int cSpent = EncryptedPlayerPrefs.GetInt("CoinsSpent", 0);
 		CoinsSpentText.text = LocalizationManager.Instance.GetText("COINS_SPENT") + cSpent;
 
-		// The stored value is seconds. Hours excludes whole days, so 90061 seconds (1 day,
-		// 1:01:01) shows as 01:01:01.
+		// The stored value is seconds, shown as total hours, so 90061 seconds shows as 25:01:01.
 		int hPlayed = EncryptedPlayerPrefs.GetInt("HoursPlayed", 0);
 		Debug.Log("hp: " + hPlayed);
 		TimeSpan tsp = TimeSpan.FromSeconds(hPlayed);
-		string hps = string.Format("{0:D2}:{1:D2}:{2:D2}", tsp.Hours, tsp.Minutes, tsp.Seconds);
+		string hps = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)tsp.TotalHours, tsp.Minutes, tsp.Seconds);
 		HoursPlayedText.text = LocalizationManager.Instance.GetText("HOURS_PLAYED") + hps;
 
 		int killStreak = EncryptedPlayerPrefs.GetInt("SingleMaxKillStreak", 0);

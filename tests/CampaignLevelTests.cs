@@ -59,18 +59,25 @@ public class CampaignLevelTests : TestHost
         Do($"trigger EnemyRed(Clone)/head {Arrow()}");
         Engine.Run(2.1f);
         Assert.NotNull(Find("CampVictoryX2CoinsScreen"));
+        UnityEngine.Advertisements.Advertisement.ReadyForTests(false);
+        try { Do("click UIMain.ButtonCampVictoryX2CoinsScreenYes"); }
+        finally { UnityEngine.Advertisements.Advertisement.ReadyForTests(true); }
+        Engine.Run(1.6f);
+        Assert.NotNull(Find("CampVictoryX2CoinsScreen"));
+        Assert.Null(Find("GameoverScreen"));
 
         Do("click UIMain.ButtonCampVictoryX2CoinsScreenNo");
         Assert.Equal(6, PlayerPrefs.GetInt("CampaignUnlockedLevel"));
         Assert.Equal(1, PlayerPrefs.GetInt("CampaignFogUnlockScreen1"));
         Assert.Equal(14400f, PlayerPrefs.GetFloat("CampaignTown5TimeInterval"));
-        Assert.Equal(5, PlayerPrefs.GetInt("HoursPlayed"));
-        Assert.Equal(new[] { "Total kills: 40", "High score: 40", "Coins earned: 30", "Time played: 00:00:05" },
+        Assert.Equal(6, PlayerPrefs.GetInt("HoursPlayed"));
+        Assert.Equal(new[] { "Total kills: 40", "High score: 40", "Coins earned: 30", "Time played: 00:00:06" },
             Find("CampVictoryScreen").GetComponentsInChildren<Text>().Select(t => t.text));
 
         Assert.Contains("[Admob] interstitial shown", Output(() => Do("click UIMain.ButtonVictoryScreenBack2Map")));
         Engine.Run(0.1f);
         Assert.Equal("CampaignMap", Active);
+        Assert.Equal(6, PlayerPrefs.GetInt("HoursPlayed"));
         Assert.NotNull(Find("Content/Fog1/FogUnlockBoard1"));
         Assert.NotNull(Find("Content/Page0/Town-5/Coin5"));
     }
@@ -93,8 +100,8 @@ public class CampaignLevelTests : TestHost
     [Fact]
     public void BackAtTheHighestLevelPausesYesSavesAndPlayingAgainRestoresAfterTheCountdown()
     {
-        Map(1, 4);
-        Tap(1);
+        Map(3, 3);
+        Tap(3);
         Do($"trigger EnemyGreen(Clone)/head {Arrow()}");
         Engine.Run(2.1f);
         Do("trigger Player/body1 EnemyArrow(Clone)");
@@ -109,13 +116,15 @@ public class CampaignLevelTests : TestHost
         Do("click UIMain.ButtonCampBack2MapYes");
         Engine.Frame();
         Assert.Equal("CampaignMap", Active);
-        Tap(1);
+        Tap(3);
         Engine.Run(2.8f);
         Assert.Empty(Enemies());
         Engine.Run(0.2f);
         Assert.Equal(50, Health);
         Assert.Equal("Enemies left: 39", Text("CampSlider/Text"));
-        Assert.Equal(enemy, GameObject.FindGameObjectWithTag("Enemy").transform.position);
+        Vector3[] restored = GameObject.FindGameObjectsWithTag("Enemy").Select(e => e.transform.position).ToArray();
+        Assert.Equal(2, restored.Distinct().Count());
+        Assert.Contains(enemy, restored);
     }
 
     [Fact]

@@ -165,13 +165,15 @@ public class MainMenuTests : TestHost
     {
         int today = DateTime.Now.DayOfYear;
         PlayerPrefs.SetInt("DR_LastDOY", today == 1 ? 365 : today - 1);
-        PlayerPrefs.SetInt("DR_LastRewardDay", 15);
+        PlayerPrefs.SetInt("DR_LastRewardDay", 14);
         Boot("MainMenu");
         Assert.False(GameObject.Find("Canvas/DailyRewardPopup/Close"));
         Do("wait 2.1");
         Assert.True(GameObject.Find("Canvas/DailyRewardPopup/Close"));
+        Assert.Equal("15000", TextAt("Canvas/DailyRewardPopup/coinRewardTexts1"));
+        Assert.Equal("15000", TextAt("Canvas/DailyRewardPopup/coinRewardTexts2"));
         Assert.Equal(15000, PlayerPrefs.GetInt("CoinCount"));
-        Assert.Equal(16, PlayerPrefs.GetInt("DR_LastRewardDay"));
+        Assert.Equal(15, PlayerPrefs.GetInt("DR_LastRewardDay"));
         Assert.InRange(PlayerPrefs.GetInt("DiamondCount"), 2, 7);
 
         InventoryController.instance.DailyRewardShow = true;
@@ -201,7 +203,8 @@ public class MainMenuTests : TestHost
         string log = Output(() => Do("drag -6 -1 -7.5 -1.5"));
         Assert.Contains("[Sound] yayGerme1", log);
         Rigidbody2D arrow = Assert.Single(FlyingArrows());
-        Assert.True(arrow.velocity.x > 0f);
+        Do("wait 0.4");
+        Assert.True(arrow.transform.position.x > 3f);
         Assert.Equal(2, UnityEngine.Object.FindObjectsOfType(typeof(ArrowRotationMM)).Length);
 
         InventoryController.instance.BowBought(BowType.Chukonu);
@@ -214,8 +217,9 @@ public class MainMenuTests : TestHost
     }
 
     [Fact]
-    public void PurchasePanelFailsUnpaidAndCreditsAPaidPack()
+    public void PurchasePanelFailsUnpaidAndCreditsAPaidPackAndTurnsAdsOff()
     {
+        PlayerPrefs.SetInt("ShowAd", 1);
         Menu();
         Do("click IUMainMenu.ButtonIAP");
         Do("wait 0.1");
@@ -239,6 +243,7 @@ public class MainMenuTests : TestHost
         }
         finally { UnityPurchasing.PayForTests(false); }
         Assert.Equal(before + 500, PlayerPrefs.GetInt("DiamondCount"));
+        Assert.Equal(0, PlayerPrefs.GetInt("ShowAd"));
         Assert.Equal("" + (before + 500), TextAt("Canvas/DiamondsText"));
     }
 }

@@ -112,12 +112,13 @@ public class ShopTrainingProfileTests : TestHost
     {
         UnityEngine.Random.InitState(1);
         Boot("Training");
+        Inventory.ArrowBought(ArrowType.Flamed);
         Slider health = GameObject.Find("Canvas/SamanHealthSlider").GetComponent<Slider>();
         Assert.Equal(100f, health.value);
         Do("wait 1.1");
         string output = Output(() => { Do("drag -3 -2 -4.2 -2.5"); Engine.Frame(); });
         Assert.Contains("yayGerme1", output);
-        Assert.Contains("arrowThrow", output);
+        Assert.Contains("[Sound] arrowThrow\n", output.Replace("\r", ""));
         Assert.True(GameObject.Find("ArrowStandard(Clone)").GetComponent<ArrowMovementTraining>().isThrown);
 
         Do("trigger SamanAdam(Clone)/body ArrowStandard(Clone)");
@@ -181,14 +182,14 @@ public class ShopTrainingProfileTests : TestHost
     public void ProfileShowsStatisticsGreysLockedItemsAndWearsChosenOnes()
     {
         PlayerPrefs.SetInt("CoinsSpent", 4000);
-        PlayerPrefs.SetInt("HoursPlayed", 3661);
+        PlayerPrefs.SetInt("HoursPlayed", 90061);
         PlayerPrefs.SetInt("SingleTotalKills", 2);
         PlayerPrefs.SetInt("SingleTotalDeaths", 1);
         PlayerPrefs.SetInt("MusicOn", 0);
         PlayerPrefs.SetInt("Janissary", 1);
         Boot("Profile");
         Assert.Equal("Coins spent: 4000", TextAt("Canvas/Profile/CoinsSpentText"));
-        Assert.Equal("Hours played: 01:01:01", TextAt("Canvas/Profile/HoursPlayedText"));
+        Assert.Equal("Hours played: 25:01:01", TextAt("Canvas/Profile/HoursPlayedText"));
         Assert.Equal("Success rate: 66%", TextAt("Canvas/Profile/SingleKillDeathRatioText"));
         Assert.False(GameObject.Find("Canvas/Profile/musicToggle").GetComponent<Toggle>().isOn);
         Assert.True(GameObject.Find("Canvas/Profile/sfxToggle").GetComponent<Toggle>().isOn);

@@ -232,7 +232,10 @@ public class SingleMainTests : TestHost
         Engine.Run(3f);
         Assert.Equal("Total kills: 0", Text("Canvas/GameoverScreen/totalKillsText"));
         Assert.StartsWith("Time played: 00:00:", Text("Canvas/GameoverScreen/timePlayedText"));
-        Assert.InRange(EncryptedPlayerPrefs.GetInt("HoursPlayed", 0), 10, 20);
+        int played = EncryptedPlayerPrefs.GetInt("HoursPlayed", 0);
+        Assert.InRange(played, 10, 20);
+        Do("click UIMain.ButtonHome");
+        Assert.Equal(played, EncryptedPlayerPrefs.GetInt("HoursPlayed", 0));
     }
 
     [Fact]
@@ -242,7 +245,7 @@ public class SingleMainTests : TestHost
         Do($"trigger EnemyGreen(Clone)/head {Loaded()}");
         Engine.Run(2.1f);
         Die();
-        Assert.Contains("rewardedVideo watched", Output(() => Do("click UIMain.ButtonContinueScreenVideoAd")));
+        Assert.Contains("rewardedVideo Finished", Output(() => Do("click UIMain.ButtonContinueScreenVideoAd")));
         Engine.Run(3f);
         Assert.False(Game.IsGameOver);
 
@@ -253,10 +256,33 @@ public class SingleMainTests : TestHost
         Do("click UIMain.ButtonX2CoinsScreenYes");
         Assert.Equal("60", Text("Canvas/CoinsText"));
         Assert.True(Shown("Canvas/GameoverScreen"));
+        Assert.False(Shown("Canvas/X2CoinsScreen"));
 
         InventoryController.instance.CampaignLevel = 1;
         Do("click UIMain.ButtonCampVictoryX2CoinsScreenYes");
         Assert.Equal("120", Text("Canvas/CoinsText"));
+        Assert.True(Shown("Canvas/CampVictoryScreen"));
+    }
+
+    [Fact]
+    public void AnAdNotWatchedToTheEndGivesNothingAndTheMatchGoesOnWithoutIt()
+    {
+        Open(9);
+        Do($"trigger EnemyGreen(Clone)/head {Loaded()}");
+        Engine.Run(2.1f);
+        Die();
+        UnityEngine.Advertisements.Advertisement.SkipNextForTests();
+        Do("click UIMain.ButtonContinueScreenVideoAd");
+        Assert.True(Shown("Canvas/X2CoinsScreen"));
+        UnityEngine.Advertisements.Advertisement.SkipNextForTests();
+        Do("click UIMain.ButtonX2CoinsScreenYes");
+        Assert.Equal("30", Text("Canvas/CoinsText"));
+        Assert.True(Shown("Canvas/GameoverScreen"));
+
+        InventoryController.instance.CampaignLevel = 1;
+        UnityEngine.Advertisements.Advertisement.SkipNextForTests();
+        Do("click UIMain.ButtonCampVictoryX2CoinsScreenYes");
+        Assert.Equal("30", Text("Canvas/CoinsText"));
         Assert.True(Shown("Canvas/CampVictoryScreen"));
     }
 
@@ -299,6 +325,9 @@ public class SingleMainTests : TestHost
     public void BackSavesTheMatchAndSingleRestoresItAfterTheCountdown()
     {
         Open(11);
+        Kit.Set(Game, "score", 20);
+        Do($"trigger EnemyGreen(Clone)/head {Loaded()}");
+        Engine.Run(2.1f);
         Do($"trigger EnemyGreen(Clone)/head {Loaded()}");
         Engine.Run(2.1f);
         Do("trigger Player/body1 EnemyArrow(Clone)");
@@ -306,12 +335,13 @@ public class SingleMainTests : TestHost
         Vector3 enemy = GameObject.FindGameObjectWithTag("Enemy").transform.position;
         Do("key Escape");
         Assert.Equal(1, EncryptedPlayerPrefs.GetInt("StateNumOfEnemyArrows", 0));
+        Assert.Equal(1, EncryptedPlayerPrefs.GetInt("StateNumOfEnemies", 0));
 
         Do("click IUMainMenu.ButtonSingleGame");
         Engine.Run(3.1f);
-        Assert.Equal(1, Kit.Get<int>(Game, "score"));
+        Assert.Equal(22, Kit.Get<int>(Game, "score"));
         Assert.Equal(50, Health);
-        Assert.Equal(enemy, GameObject.FindGameObjectWithTag("Enemy").transform.position);
+        Assert.Contains(enemy, GameObject.FindGameObjectsWithTag("Enemy").Select(e => e.transform.position));
         Assert.NotNull(GameObject.Find("EnemyArrowState(Clone)"));
 
         Die();
@@ -414,7 +444,7 @@ public class SingleMainTests : TestHost
         Engine.Run(9.4f);
         Do($"trigger {Throw()} HealthPotion(Clone)");
         Engine.Run(1.1f);
-        Assert.Equal(101, Health);
+        Assert.Equal(100, Health);
         Engine.Run(9f);
         Do($"trigger {Loaded()} HelmetGift(Clone)");
         Assert.True(Shown("Player/head/helmet"));

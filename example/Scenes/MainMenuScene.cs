@@ -98,7 +98,9 @@ namespace Example
             {
                 arrows[i] = Kit.Prefab(((ArrowType)i).ToString());
                 arrows[i].AddComponent<SpriteRenderer>();
-                arrows[i].AddComponent<Rigidbody2D>().isKinematic = true;
+                Rigidbody2D body = arrows[i].AddComponent<Rigidbody2D>();
+                body.isKinematic = true;
+                body.mass = SingleMainScene.ArrowMass;
                 arrows[i].AddComponent<AudioSource>();
                 arrows[i].AddComponent<ArrowRotationMM>();
             }

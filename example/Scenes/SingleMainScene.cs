@@ -15,7 +15,7 @@ namespace Example
 
         /// <summary>An arrow's mass: ArrowMovement's preview takes a throw's speed as a velocity
         /// of speed / 50 / 0.0347, which a one-step force gives a body of this mass.</summary>
-        const float ArrowMass = 0.0347f;
+        public const float ArrowMass = 0.0347f;
 
         static GameObject blood, enemyArrow, healthSlider, luckyCoin, luckyDiamond;
         static GameObject[] enemyBows;

@@ -184,6 +184,7 @@ namespace UnityEngine
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
+        public static int Min(int a, int b) => Math.Min(a, b);
     }
 
     public static class Random
