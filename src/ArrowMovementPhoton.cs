@@ -132,7 +132,7 @@ public class ArrowMovementPhoton : Photon.MonoBehaviour
 
 	/// <summary>
 	/// Parts are told apart by name (head, body) or the tag Leg. The own arrow scores on the enemy
-	/// and sticks, unless strong; the opponent's copy scores on this side's player.
+	/// and sticks, unless strong; the opponent's copy, once thrown, scores on this side's player.
 	/// </summary>
 	void OnTriggerEnter2D(Collider2D coll)
 	{
@@ -141,7 +141,7 @@ public class ArrowMovementPhoton : Photon.MonoBehaviour
 		}
 		MultiGameContPhoton game = MultiGameContPhoton.instance;
 		if (!photonView.isMine) {
-			if (coll.transform.parent.tag == "Player") {
+			if (isThrown && coll.transform.parent.tag == "Player") {
 				if (coll.gameObject.name == "head") {
 					game.PlayerHeadShot();
 				} else if (coll.gameObject.name == "body1") {
