@@ -92,8 +92,8 @@ namespace Example
 
         static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
-        /// <summary>The active scene, then each active object that shows something (a text, toggle,
-        /// disabled button, sprite, slider, collider or open panel).</summary>
+        /// <summary>The active scene, then each active object that shows something (a text, input
+        /// field, toggle, disabled button, sprite, slider, collider or open panel).</summary>
         public static string Show()
         {
             List<string> lines = new List<string> { "scene " + SceneManager.GetActiveScene().name };
@@ -103,6 +103,7 @@ namespace Example
                 string path = PathOf(t), lower = g.name.ToLowerInvariant();
                 if (g.GetComponent<Text>() is Text text) lines.Add(path + ": " + text.text);
                 if (g.GetComponent<TextMesh>() is TextMesh mesh) lines.Add(path + ": " + mesh.text);
+                if (g.GetComponent<InputField>() is InputField field) lines.Add(path + ": " + field.text);
                 if (g.GetComponent<Toggle>() is Toggle toggle) lines.Add(path + ": " + (toggle.isOn ? "on" : "off"));
                 if (g.GetComponent<Selectable>() is Selectable selectable && !selectable.enabled) lines.Add(path + " (disabled)");
                 if (g.GetComponent<SpriteRenderer>() is SpriteRenderer sprite && sprite.sprite != null) lines.Add(path + ": sprite " + sprite.sprite.name);

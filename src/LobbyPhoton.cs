@@ -1,11 +1,12 @@
 using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System.Collections;
 
 /// <summary>
-/// The Lobby scene: connects to Photon, joins a random room or creates one and waits a short while
-/// for a second player. With one the match is played online; with none, against the bot in an
-/// offline room.
+/// The Lobby scene: waits for the player's name and Play, then connects to Photon, joins a random
+/// room or creates one and waits a short while for a second player. With one the match is played
+/// online; with none, against the bot in an offline room.
 /// </summary>
 public class LobbyPhoton : SingletonBehaviourPhoton<LobbyPhoton> {
 
@@ -13,13 +14,39 @@ public class LobbyPhoton : SingletonBehaviourPhoton<LobbyPhoton> {
     /// Seconds a created room waits for a second player before the bot is played.
     /// </summary>
     [SerializeField] private float opponentWaitTime = 2f;
+    [SerializeField] private InputField nameInputField;
 
     void Start() {
         // A bot match leaves offline mode on, and a match left during its countdown leaves the
         // message queue, which brings the callbacks below, stopped.
         PhotonNetwork.offlineMode = false;
         PhotonNetwork.isMessageQueueRunning = true;
-        PhotonNetwork.ConnectUsingSettings("1.0");
+        nameInputField.text = EncryptedPlayerPrefs.GetString("MultiPlayerName", string.Empty);
+    }
+
+    void Update() {
+        if (Input.GetKeyDown(KeyCode.Escape)) {
+            ButtonBack();
+        }
+    }
+
+    /// <summary>
+    /// Keeps the name the match shows and sends, then searches. After an online match the client is
+    /// still connected, so it joins at once.
+    /// </summary>
+    public void ButtonPlay() {
+        EncryptedPlayerPrefs.SetString("MultiPlayerName", nameInputField.text);
+        if (PhotonNetwork.connected) {
+            PhotonNetwork.JoinRandomRoom();
+        } else {
+            PhotonNetwork.ConnectUsingSettings("1.0");
+        }
+    }
+
+    public void ButtonBack() {
+        StopAllCoroutines();
+        PhotonNetwork.Disconnect();
+        SceneManager.LoadScene("MainMenu");
     }
 
     void OnConnectedToMaster() {

@@ -18,6 +18,7 @@ public class MultiplayerTests : TestHost
     {
         Random.InitState(seed);
         Boot("Lobby");
+        Do("click LobbyPhoton.ButtonPlay");
         InventoryController.instance.ArrowBought(arrow);
         Engine.Run(5.7f);
     }
@@ -70,7 +71,8 @@ public class MultiplayerTests : TestHost
         Do("click IUMainMenu.ButtonMultiGame");
         Engine.Run(1f);
         Assert.Equal("Lobby", Active);
-        Engine.Run(1.3f);
+        Do("click LobbyPhoton.ButtonPlay");
+        Engine.Run(2.3f);
 
         Assert.Equal("MultiMain", Active);
         Assert.True(inventory.MultiPlayWithBot);
@@ -85,8 +87,9 @@ public class MultiplayerTests : TestHost
     public void MatchCountsDownThenDrawsBothSidesAndMirrorsTheBot()
     {
         Random.InitState(2);
-        EncryptedPlayerPrefs.SetString("MultiPlayerName", "robin");
         Boot("Lobby");
+        Do("click InputField.text robin");
+        Do("click LobbyPhoton.ButtonPlay");
         Engine.Run(2.3f);
         Assert.False(PhotonNetwork.isMessageQueueRunning);
         Engine.Run(0.1f);
@@ -214,6 +217,22 @@ public class MultiplayerTests : TestHost
     }
 
     [Fact]
+    public void LeftMatchReturnsToALobbyThatWaitsWithTheNameAndBackReachesMainMenu()
+    {
+        Boot("Lobby");
+        Do("click InputField.text robin");
+        Do("click LobbyPhoton.ButtonPlay");
+        Engine.Run(5.7f);
+        Do("key Escape");
+        Do("click MultiGameContPhoton.ButtonSureLeaveScreenYes");
+        Engine.Run(11f);
+        Assert.Equal("Lobby", Active);
+        Assert.Equal("robin", GameObject.Find("Canvas/NameInputField").GetComponent<InputField>().text);
+        Do("key Escape");
+        Assert.Equal("MainMenu", Active);
+    }
+
+    [Fact]
     public void LossPaysNothingRefusedRematchGoesToLobbyAndADrawPaysHundred()
     {
         BotMatch(7);
@@ -229,6 +248,7 @@ public class MultiplayerTests : TestHost
         for (int i = 0; i < 200 && Active == "MultiMain"; i++) Engine.Frame();
         Assert.Equal("Lobby", Active);
 
+        Do("click LobbyPhoton.ButtonPlay");
         Engine.Run(5.5f);
         for (int i = 0; i < 9; i++) { Kill(true, 1); Kill(false, 1); }
         GameObject arrow = Shoot();

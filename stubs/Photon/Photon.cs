@@ -68,9 +68,19 @@ public static class PhotonNetwork
     public static Room room { get; private set; }
     public static bool inRoom => room != null;
 
-    public static void ConnectUsingSettings(string gameVersion) => Callback("OnConnectedToMaster");
+    public static bool connected { get; private set; }
 
-    public static void Disconnect() => room = null;
+    public static void ConnectUsingSettings(string gameVersion)
+    {
+        connected = true;
+        Callback("OnConnectedToMaster");
+    }
+
+    public static void Disconnect()
+    {
+        connected = false;
+        room = null;
+    }
 
     /// <summary>Nobody else has a room to join.</summary>
     public static void JoinRandomRoom() => Callback("OnPhotonRandomJoinFailed");

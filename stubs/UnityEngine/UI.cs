@@ -49,6 +49,11 @@ namespace UnityEngine.UI
 
     public class Button : Selectable { }
 
+    public class InputField : Selectable
+    {
+        public string text { get; set; } = "";
+    }
+
     public class Toggle : Selectable
     {
         public bool isOn { get; set; } = true;
