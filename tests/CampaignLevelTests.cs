@@ -7,8 +7,6 @@ using Xunit;
 
 public class CampaignLevelTests : TestHost
 {
-    static GameManager Game => GameManager.instance;
-    static int Health => Kit.Get<int>(Game, "playerHealth");
     static GameObject Find(string path) => GameObject.Find("Canvas/" + path);
     static string Text(string path) => Find(path).GetComponent<Text>().text;
     static string[] Enemies() => GameObject.FindGameObjectsWithTag("Enemy").Select(e => e.name).OrderBy(n => n).ToArray();

@@ -2,13 +2,12 @@ using System;
 using System.Linq;
 using Example;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Xunit;
 
 public class SingleMainTests : TestHost
 {
-    static GameManager Game => GameManager.instance;
-    static int Health => Kit.Get<int>(Game, "playerHealth");
     static bool Shown(string path) => GameObject.Find(path) != null;
     static string Text(string path) => GameObject.Find(path).GetComponent<Text>().text;
     static string[] Enemies() => GameObject.FindGameObjectsWithTag("Enemy").Select(e => e.name).ToArray();
@@ -44,6 +43,15 @@ public class SingleMainTests : TestHost
     {
         Do("trigger Player/head EnemyArrow(Clone)");
         Engine.Run(2f);
+    }
+
+    /// <summary>Opens a match, earns 30 coins with one kill and dies.</summary>
+    static void DieHavingEarned()
+    {
+        Open(9);
+        Do($"trigger EnemyGreen(Clone)/head {Loaded()}");
+        Engine.Run(2.1f);
+        Die();
     }
 
     [Fact]
@@ -241,10 +249,7 @@ public class SingleMainTests : TestHost
     [Fact]
     public void RewardedAdsReviveDoubleTheCoinsAndDoubleACampaignVictory()
     {
-        Open(9);
-        Do($"trigger EnemyGreen(Clone)/head {Loaded()}");
-        Engine.Run(2.1f);
-        Die();
+        DieHavingEarned();
         Assert.Contains("rewardedVideo Finished", Output(() => Do("click UIMain.ButtonContinueScreenVideoAd")));
         Engine.Run(3f);
         Assert.False(Game.IsGameOver);
@@ -267,20 +272,17 @@ public class SingleMainTests : TestHost
     [Fact]
     public void AnAdNotWatchedToTheEndGivesNothingAndTheMatchGoesOnWithoutIt()
     {
-        Open(9);
-        Do($"trigger EnemyGreen(Clone)/head {Loaded()}");
-        Engine.Run(2.1f);
-        Die();
-        UnityEngine.Advertisements.Advertisement.SkipNextForTests();
+        DieHavingEarned();
+        Advertisement.SkipNextForTests();
         Do("click UIMain.ButtonContinueScreenVideoAd");
         Assert.True(Shown("Canvas/X2CoinsScreen"));
-        UnityEngine.Advertisements.Advertisement.SkipNextForTests();
+        Advertisement.SkipNextForTests();
         Do("click UIMain.ButtonX2CoinsScreenYes");
         Assert.Equal("30", Text("Canvas/CoinsText"));
         Assert.True(Shown("Canvas/GameoverScreen"));
 
         InventoryController.instance.CampaignLevel = 1;
-        UnityEngine.Advertisements.Advertisement.SkipNextForTests();
+        Advertisement.SkipNextForTests();
         Do("click UIMain.ButtonCampVictoryX2CoinsScreenYes");
         Assert.Equal("30", Text("Canvas/CoinsText"));
         Assert.True(Shown("Canvas/CampVictoryScreen"));
@@ -291,9 +293,9 @@ public class SingleMainTests : TestHost
     {
         Open(9);
         Die();
-        UnityEngine.Advertisements.Advertisement.ReadyForTests(false);
+        Advertisement.ReadyForTests(false);
         try { Do("click UIMain.ButtonContinueScreenVideoAd"); }
-        finally { UnityEngine.Advertisements.Advertisement.ReadyForTests(true); }
+        finally { Advertisement.ReadyForTests(true); }
         Assert.True(Shown("Canvas/UIMain/checkInternetPopup"));
         Assert.True(Game.IsGameOver);
     }

@@ -38,6 +38,9 @@ public abstract class TestHost
         Engine.Frame();
     }
 
+    protected static GameManager Game => GameManager.instance;
+    protected static int Health => Kit.Get<int>(Game, "playerHealth");
+
     /// <summary>The name of the active scene.</summary>
     protected static string Active => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
