@@ -182,10 +182,11 @@ public class CampaignManager : SingletonBehaviour<CampaignManager> {
                         // Each extra foe i is spawned only while score + i is below the level's
                         // count. With 38 of 40 killed, at most two spawn.
                         if (score + i < LevelEnemyCounts[InventoryController.instance.CampaignLevel - 1]) {
-                            if (UnityEngine.Random.value < 0.34f) {
+                            float rVal = UnityEngine.Random.value;
+                            if (rVal < 0.34f) {
                                 GameManager.instance.InstantiateCampaignEnemy("green");
                             }
-                            else if (UnityEngine.Random.value < 0.67f) {
+                            else if (rVal < 0.67f) {
                                 GameManager.instance.InstantiateCampaignEnemy("yellow");
                             }
                             else {
@@ -197,10 +198,11 @@ public class CampaignManager : SingletonBehaviour<CampaignManager> {
                 else {
                     for (int i = 0; i < 2; i++) {
                         if (score + i < LevelEnemyCounts[InventoryController.instance.CampaignLevel - 1]) {
-                            if (UnityEngine.Random.value < 0.34f) {
+                            float rVal = UnityEngine.Random.value;
+                            if (rVal < 0.34f) {
                                 GameManager.instance.InstantiateCampaignEnemy("green");
                             }
-                            else if (UnityEngine.Random.value < 0.67f) {
+                            else if (rVal < 0.67f) {
                                 GameManager.instance.InstantiateCampaignEnemy("yellow");
                             }
                             else {
@@ -247,10 +249,11 @@ public class CampaignManager : SingletonBehaviour<CampaignManager> {
                 break;
             case 28:
                 for (int i = 0; i < 3; i++) {
-                    if (UnityEngine.Random.value < 0.34f) {
+                    float rVal = UnityEngine.Random.value;
+                    if (rVal < 0.34f) {
                         GameManager.instance.InstantiateCampaignEnemy("janissary");
                     }
-                    else if (UnityEngine.Random.value < 0.67f) {
+                    else if (rVal < 0.67f) {
                         GameManager.instance.InstantiateCampaignEnemy("bogatyr");
                     }
                     else {
@@ -260,19 +263,20 @@ public class CampaignManager : SingletonBehaviour<CampaignManager> {
                 break;
             case 29:
                 for (int i = 0; i < 3; i++) {
-                    if (UnityEngine.Random.value < 0.17f) {
+                    float rVal = UnityEngine.Random.value;
+                    if (rVal < 0.17f) {
                         GameManager.instance.InstantiateCampaignEnemy("green");
                     }
-                    else if (UnityEngine.Random.value < 0.34f) {
+                    else if (rVal < 0.34f) {
                         GameManager.instance.InstantiateCampaignEnemy("yellow");
                     }
-                    else if (UnityEngine.Random.value < 0.5f) {
+                    else if (rVal < 0.5f) {
                         GameManager.instance.InstantiateCampaignEnemy("red");
                     }
-                    else if (UnityEngine.Random.value < 0.67f) {
+                    else if (rVal < 0.67f) {
                         GameManager.instance.InstantiateCampaignEnemy("bogatyr");
                     }
-                    else if (UnityEngine.Random.value < 0.84f) {
+                    else if (rVal < 0.84f) {
                         GameManager.instance.InstantiateCampaignEnemy("janissary");
                     }
                     else {
@@ -282,10 +286,11 @@ public class CampaignManager : SingletonBehaviour<CampaignManager> {
                 break;
             case 30:
                 for (int i = 0; i < 3; i++) {
-                    if (UnityEngine.Random.value < 0.34f) {
+                    float rVal = UnityEngine.Random.value;
+                    if (rVal < 0.34f) {
                         GameManager.instance.InstantiateCampaignEnemy("janissary");
                     }
-                    else if (UnityEngine.Random.value < 0.67f) {
+                    else if (rVal < 0.67f) {
                         GameManager.instance.InstantiateCampaignEnemy("bogatyr");
                     }
                     else {

@@ -50,6 +50,7 @@ public class EnemyBehaviour :MonoBehaviour
     private float footShotSpeed;
 
     public bool dying = false;
+    private bool regenerating;
     private int lastShot;
     private string lastArrowName;
 
@@ -84,8 +85,9 @@ public class EnemyBehaviour :MonoBehaviour
     void Update()
     {
         // The bar is refreshed before the dying check, so it keeps tracking health during the
-        // death sequence.
-        enemyHealthSlider.value = health;
+        // death sequence until _Die removes it.
+        if (enemyHealthSlider)
+            enemyHealthSlider.value = health;
 
         if (dying)
             return;
@@ -253,12 +255,18 @@ public class EnemyBehaviour :MonoBehaviour
 
     IEnumerator _JanissaryHealthRegenerate()
     {
-        // One point every 0.02 s. From health 50 this runs 51 steps, about 1 s.
-        for (float j = health; j <= 100; j++)
+        // A hit during a run leaves that run to bring health back.
+        if (regenerating)
+            yield break;
+
+        regenerating = true;
+        // One point every 0.02 s up to 100. From health 50 this runs 50 steps, about 1 s.
+        while (health < 100)
         {
             health++;
             yield return new WaitForSeconds(0.02f);
         }
+        regenerating = false;
     }
 
     void Shot(Rigidbody2D rb, ArrowType aType, int healthSubtract)
@@ -281,7 +289,7 @@ public class EnemyBehaviour :MonoBehaviour
     {
         // Burns one point every 0.06 s until health drops below zero. From 50 that is 51 ticks,
         // about 3 s, and Update then starts the death.
-        for (float i = health; i >= 0; i--)
+        while (health >= 0)
         {
             health--;
             yield return new WaitForSeconds(0.06f);

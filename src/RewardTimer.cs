@@ -116,11 +116,11 @@ public class RewardTimer : MonoBehaviour {
 					SingletonBehaviour<UICampaignMap>.instance.CoinAddAnim (newCoin, townNo);
 				}
 
-				// Extra whole periods beyond the first earn 250 each, counted with a fixed 21600 s
-				// period whatever the stored interval.
+				// Extra whole periods beyond the first earn 250 each, counted with the stored
+				// interval.
 				passedTime -= (int)timeInterval;
 				int remainingTime = passedTime % (int)timeInterval;
-				int collectCount = Mathf.FloorToInt (passedTime / 21600f);
+				int collectCount = Mathf.FloorToInt (passedTime / timeInterval);
 
 				if (collectCount > 0) {
 					if (isStartCheck) {

@@ -47,6 +47,23 @@ public class CampaignLevelTests : TestHost
     }
 
     [Fact]
+    public void LevelTwentyNineDrawsEachFoeOnceAgainstItsCutoffs()
+    {
+        for (int fog = 1; fog <= 5; fog++) PlayerPrefs.SetInt("CampaignFogUnlock" + fog + "Open", 1);
+        Map(29, 6);
+        Tap(29);
+        int templars = 0;
+        for (int wave = 0; wave < 20; wave++)
+        {
+            EnemyBehaviour[] foes = ((EnemyBehaviour[])UnityEngine.Object.FindObjectsOfType(typeof(EnemyBehaviour))).Where(e => !e.dying).ToArray();
+            templars += foes.Count(e => e.Type == EnemyType.Templar);
+            foreach (EnemyBehaviour foe in foes) Kit.Set(foe, "health", 0f);
+            Engine.Run(2.1f);
+        }
+        Assert.InRange(templars, 5, 20);
+    }
+
+    [Fact]
     public void VictoryUnlocksTheNextLevelAndAFogScreenAddsPlayTimeAndItsButtonReturnsToTheMap()
     {
         Saved(5, 39);

@@ -78,13 +78,13 @@ public class CampaignMapTests : TestHost
         Assert.True(Find("IAPPanel").activeSelf);
 
         PlayerPrefs.SetString("CampaignTown1StartTime", Ago(20));
-        PlayerPrefs.SetFloat("CampaignTown1TimeInterval", 21600f);
+        PlayerPrefs.SetFloat("CampaignTown1TimeInterval", 14400f);
         Engine.LoadScene("CampaignMap");
         Do("wait 2");
-        Assert.Contains("750", Find("AutoColCoinsPopup/Text").GetComponent<Text>().text);
+        Assert.Contains("1250", Find("AutoColCoinsPopup/Text").GetComponent<Text>().text);
         Assert.Equal(0, PlayerPrefs.GetInt("CoinCount"));
         Do("click UICampaignMap.ButtonAutoColCoinsPopupOK");
-        Assert.Equal(750, PlayerPrefs.GetInt("CoinCount"));
+        Assert.Equal(1250, PlayerPrefs.GetInt("CoinCount"));
     }
 
     [Fact]

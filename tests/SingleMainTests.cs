@@ -389,6 +389,13 @@ public class SingleMainTests : TestHost
         Assert.InRange(Kit.Get<float>(enemy, "health"), 1f, 40f);
         Engine.Run(2.5f);
         Assert.True(enemy.dying);
+
+        Game.InstantiateCampaignEnemy("janissary");
+        Engine.Run(0.1f);
+        EnemyBehaviour janissary = All<EnemyBehaviour>().Single(e => e.Type == EnemyType.Janissary);
+        Do($"trigger EnemyJanissary(Clone)/body {Loaded()}");
+        Engine.Run(8f);
+        Assert.True(janissary.dying);
     }
 
     [Fact]
@@ -400,7 +407,14 @@ public class SingleMainTests : TestHost
         EnemyBehaviour janissary = All<EnemyBehaviour>().Single(e => e.Type == EnemyType.Janissary);
         Do($"trigger EnemyJanissary(Clone)/body {Loaded()}");
         Engine.Run(1.1f);
-        Assert.Equal(101f, Kit.Get<float>(janissary, "health"));
+        Assert.Equal(100f, Kit.Get<float>(janissary, "health"));
+        string first = Throw();
+        Engine.Run(1.1f);
+        Do($"trigger EnemyJanissary(Clone)/legs {Loaded()}");
+        Engine.Run(0.2f);
+        Do($"trigger EnemyJanissary(Clone)/body {first}");
+        Engine.Run(2f);
+        Assert.Equal(100f, Kit.Get<float>(janissary, "health"));
         Do($"trigger EnemyJanissary(Clone)/head {Loaded()}");
         Assert.True(janissary.dying);
     }
