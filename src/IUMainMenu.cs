@@ -135,6 +135,8 @@ public class IUMainMenu : SingletonBehaviour<IUMainMenu> {
 				// moveTaskToBack keeps the process alive, so returning to the game resumes this
 				// scene instead of restarting it.
 				jo.Call<bool>("moveTaskToBack", true);
+				jo.Dispose();
+				jc.Dispose();
 			}
 		}
 	}

@@ -112,6 +112,7 @@ public class UIMain : SingletonBehaviour<UIMain>
         {
             if (campCurLevel == campLevelUnLo)
                 EncryptedPlayerPrefs.SetInt("StateCampaignLevel", -1);
+            Back2CampaignMap();
         }
     }
 
@@ -246,7 +247,8 @@ public class UIMain : SingletonBehaviour<UIMain>
     public void ButtonCampBack2MapNo()
     {
         campBack2MapScreen.SetActive(false);
-        Time.timeScale = 1.0f;
+        if (!pauseScreen.activeSelf)
+            Time.timeScale = 1.0f;
     }
 
     public void ButtonCampFightAgainProgressLostYes()

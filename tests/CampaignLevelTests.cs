@@ -126,6 +126,11 @@ public class CampaignLevelTests : TestHost
         Assert.Equal(0f, Time.timeScale);
         Do("click UIMain.ButtonCampBack2MapNo");
         Assert.Equal(1f, Time.timeScale);
+        Do("click UIMain.ButtonPause");
+        Do("click UIMain.ButtonPauseScreenHome");
+        Do("click UIMain.ButtonCampBack2MapNo");
+        Assert.Equal(0f, Time.timeScale);
+        Do("click UIMain.ButtonPauseScreenResume");
 
         Do("key Escape");
         Do("click UIMain.ButtonCampBack2MapYes");

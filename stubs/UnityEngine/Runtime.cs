@@ -221,11 +221,13 @@ namespace UnityEngine
         }
     }
 
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         readonly string name;
         public AndroidJavaObject(string className, params object[] args) { name = className; }
         public override string ToString() => name;
+        /// <summary>Releases the Java reference; there is none here.</summary>
+        public void Dispose() { }
         public void Call(string methodName, params object[] args) =>
             Console.WriteLine("[Android] " + name + "." + methodName + "(" + string.Join(", ", args) + ")");
         public T Call<T>(string methodName, params object[] args)
