@@ -172,6 +172,7 @@ public class ArrowMovement : MonoBehaviour
                         }
 
                         touchEndPos = new Vector3(currentTouchPosition.x, currentTouchPosition.y, 0);
+                        touchPressure = touches[i].pressure;
 
                         // Aim points from the current touch back toward the start, like pulling a
                         // bowstring; only directions with positive x are kept so the arrow never
@@ -265,6 +266,9 @@ public class ArrowMovement : MonoBehaviour
                 else if (Input.GetMouseButton(0) && currentTouchPosition.x < 0f && !isInCorner)
                 {
                     touchEndPos = new Vector3(currentTouchPosition.x, currentTouchPosition.y, 0);
+                    // A single finger reaches this mouse path; the mouse alone has no pressure.
+                    if (Input.touchCount > 0)
+                        touchPressure = Input.touches[0].pressure;
 
                     Vector3 direction = (touchStartPos - touchEndPos).normalized;
                     if (direction.x > 0f)
@@ -563,11 +567,10 @@ public class ArrowMovement : MonoBehaviour
 
     public void ThrowArrowChukonu(float speed, float waitTime)
     {
-        // The speed argument is not used; the clone launches with maxSpeed.
-        StartCoroutine(_ThrowArrowChu(waitTime));
+        StartCoroutine(_ThrowArrowChu(speed, waitTime));
     }
 
-    IEnumerator _ThrowArrowChu(float waitTime)
+    IEnumerator _ThrowArrowChu(float speed, float waitTime)
     {
         yield return new WaitForSeconds(waitTime);
 
@@ -575,7 +578,7 @@ public class ArrowMovement : MonoBehaviour
 
         rigidBody.isKinematic = false;
 
-        rigidBody.AddForce(dir * maxSpeed, ForceMode2D.Force);
+        rigidBody.AddForce(dir * speed, ForceMode2D.Force);
 
         isThrown = true;
 
@@ -642,6 +645,8 @@ public class ArrowMovement : MonoBehaviour
         {
             if (lrList[i])
             {
+                // The copy that PlotTrajectory's material access made goes with its line.
+                Destroy(lrList[i].material);
                 Destroy(lrList[i].gameObject);
             }
         }

@@ -392,8 +392,8 @@ public class ArrowMovementTraining : MonoBehaviour
 
         if (SingletonBehaviour<TrainingManager>.instance.CurrentBow == BowType.Chukonu)
         {
-            // Chukonu fires two extra clones at 0.2 s and 0.4 s; the speed passed to them is
-            // unused, they launch at maxSpeed.
+            // Chukonu fires two extra clones at 0.2 s and 0.4 s, at maxSpeed plus 3 to 6 or minus
+            // 3 to 6.
             for (int i = 0; i < 2; i++)
             {
                 GameObject newArrow = Instantiate(gameObject);
@@ -437,15 +437,12 @@ public class ArrowMovementTraining : MonoBehaviour
         SingletonBehaviour<TrainingManager>.instance.BowEmpty();
     }
 
-    /// <summary>
-    /// The speed argument is ignored; the clone always uses maxSpeed.
-    /// </summary>
     public void ThrowArrowChukonu(float speed, float waitTime)
     {
-        StartCoroutine(_ThrowArrowChu(waitTime));
+        StartCoroutine(_ThrowArrowChu(speed, waitTime));
     }
 
-    private IEnumerator _ThrowArrowChu(float waitTime)
+    private IEnumerator _ThrowArrowChu(float speed, float waitTime)
     {
         yield return new WaitForSeconds(waitTime);
 
@@ -454,7 +451,7 @@ public class ArrowMovementTraining : MonoBehaviour
         //Make it non-kinematic; and give it some velocity
         rigidBody.isKinematic = false;
 
-        rigidBody.AddForce(dir * maxSpeed, ForceMode2D.Impulse);
+        rigidBody.AddForce(dir * speed, ForceMode2D.Impulse);
 
         isThrown = true;
 
@@ -522,6 +519,8 @@ public class ArrowMovementTraining : MonoBehaviour
     {
         for (int i = 0; i < lrList.Count; i++)
         {
+            // The copy that PlotTrajectory's material access made goes with its line.
+            Destroy(lrList[i].material);
             Destroy(lrList[i].gameObject);
         }
     }

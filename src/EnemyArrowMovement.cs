@@ -82,9 +82,10 @@ public class EnemyArrowMovement : MonoBehaviour {
             return;
         }
         // Arrows that fall below y = -6, or whose enemy is gone, are removed. Destroy takes effect
-        // at the end of the frame.
+        // at the end of the frame, so the rest of Update is skipped.
         if (transform.position.y < -6f || !EnemyGO) {
             Destroy(gameObject);
+            return;
         }
 
         if (!isThrown) {

@@ -297,8 +297,10 @@ public class ThrowArrow : MonoBehaviour
         Destroy(activeArrow, 5);
 
         // Order matters here. The bow resets to stage 1 first, then a fresh arrow spawns on the
-        // new bow, then the old aim is applied again to both.
+        // new bow, then the old aim is applied again to both. bowState goes back to its value at
+        // Start, so the next pull shows each stage as the first pull did.
         BowPull1();
+        bowState = 0;
         InstantiatePlayerArrow();
         ChangeBowRotation(playerBow.transform.rotation);
     }
@@ -308,9 +310,9 @@ public class ThrowArrow : MonoBehaviour
         yield return new WaitForSeconds(waitTime);
         LeanTween.alpha(go, 1f, 0f);
         go.GetComponent<Rigidbody2D>().isKinematic = false;
-        // Uses activeArrow, which by now is the newly loaded arrow. The copy flies along the bow's
-        // current aim, not the aim it had when the shot was fired.
-        go.GetComponent<Rigidbody2D>().AddForce(activeArrow.transform.right * maxSpeed, ForceMode2D.Force);
+        // The copy keeps the rotation of the arrow it was made from, so it flies along the aim the
+        // shot was fired with.
+        go.GetComponent<Rigidbody2D>().AddForce(go.transform.right * maxSpeed, ForceMode2D.Force);
     }
 
     /// <summary>

@@ -40,6 +40,7 @@ namespace UnityEngine
         public int fingerId;
         public Vector2 position;
         public TouchPhase phase;
+        public float pressure;
     }
 
     public enum KeyCode { None, Escape }
