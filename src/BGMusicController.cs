@@ -15,8 +15,7 @@ public class BGMusicController : SingletonBehaviour<BGMusicController> {
     void Start () {
         // Survives scene loads, so one music source plays across all scenes.
         DontDestroyOnLoad(gameObject);
-        int v = EncryptedPlayerPrefs.GetInt("MusicOn", 1);
-        if (v == 0)
+        if (EncryptedPlayerPrefs.GetInt("MusicOn", 1) == 0)
         {
             VolumeOff();
         }

@@ -110,8 +110,7 @@ public class BotArrowMovement : MonoBehaviour
 
     public void Throw()
     {
-        Vector3 pos = SingletonBehaviour<MultiGameContPhoton>.instance.EnemyBow.transform.Find("arrow").position;
-        transform.position = pos;
+        transform.position = SingletonBehaviour<MultiGameContPhoton>.instance.EnemyBow.transform.Find("arrow").position;
         transform.rotation = SingletonBehaviour<MultiGameContPhoton>.instance.EnemyBow.transform.rotation;
 
 

@@ -106,7 +106,7 @@ public class BotController : SingletonBehaviour<BotController>
     {
         Vector3 pos = SingletonBehaviour<MultiGameContPhoton>.instance.EnemyBow.transform.Find("arrow").position;
 
-        activeArrow = Instantiate(botArrowPrefab, pos, Quaternion.identity) as GameObject;
+        activeArrow = Instantiate(botArrowPrefab, pos, Quaternion.identity);
         botArrows.Add(activeArrow);
 
         // The arrow sprite is picked by bow type, so the array needs one entry per BowType value.

@@ -372,15 +372,15 @@ public class CampaignManager : SingletonBehaviour<CampaignManager> {
     /// </summary>
     void SetLevelPassedTime(int townNo) {
         // Six hours in seconds: 6 * 60 * 60 = 21600.
-        float randomHour = 6 * 60 * 60;
+        float timeInterval = 6 * 60 * 60;
         float rnd = UnityEngine.Random.value;
         if (rnd < 0.1f) {
-            randomHour = 4 * 60 * 60;
+            timeInterval = 4 * 60 * 60;
         }
         else if (rnd > 0.9f) {
-            randomHour = 8 * 60 * 60;
+            timeInterval = 8 * 60 * 60;
         }
-        DateTime levelPassedBefore = DateTime.Now.Subtract(TimeSpan.FromSeconds(randomHour));
+        DateTime levelPassedBefore = DateTime.Now.Subtract(TimeSpan.FromSeconds(timeInterval));
         // Saved as "year,month,day,hour,minute,second" in local time, with no zero padding, so
         // readers must split on commas.
         string dateTimeStr = levelPassedBefore.Year + "," + levelPassedBefore.Month + "," + levelPassedBefore.Day + "," +
@@ -388,7 +388,7 @@ public class CampaignManager : SingletonBehaviour<CampaignManager> {
 
         EncryptedPlayerPrefs.SetString("CampaignTown" + townNo + "StartTime", dateTimeStr);
         // The interval is saved in seconds, for example 14400, 21600 or 28800.
-        EncryptedPlayerPrefs.SetFloat("CampaignTown" + townNo + "TimeInterval", randomHour);
+        EncryptedPlayerPrefs.SetFloat("CampaignTown" + townNo + "TimeInterval", timeInterval);
 
         // Every fifth level opens the next fog screen: level 5 opens screen 1, and so on up to
         // level 30 opening screen 6.

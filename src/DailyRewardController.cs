@@ -188,7 +188,7 @@ public class DailyRewardController : SingletonBehaviour<DailyRewardController>
 		SoundController.instance.PlayMapCollectCoin(0f);
 
 		GameObject coin;
-		coin = Instantiate(coinPrefab, startPlace.position, Quaternion.identity) as GameObject;
+		coin = Instantiate(coinPrefab, startPlace.position, Quaternion.identity);
 		// Needs an object tagged "Canvas", or this line throws.
 		coin.transform.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
 
@@ -207,18 +207,18 @@ public class DailyRewardController : SingletonBehaviour<DailyRewardController>
 	IEnumerator _DiamondAddAnim()
 	{
 		SoundController.instance.PlayMapCollectCoin(0f);
-		GameObject coin;
-		coin = Instantiate(diamondPrefab, startPlace.position, Quaternion.identity) as GameObject;
-		coin.transform.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
+		GameObject diamond;
+		diamond = Instantiate(diamondPrefab, startPlace.position, Quaternion.identity);
+		diamond.transform.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
 
 		float coincaseanimTime = 0.7f;
 
 		Vector3 ctp = diamondPlace.position;
-		LeanTween.move(coin, new Vector3 (ctp.x, ctp.y, 0f), coincaseanimTime).setEaseInBack();
-		LeanTween.alpha(coin.GetComponent<RectTransform>(), 0.2f, coincaseanimTime).setEaseInBack();
+		LeanTween.move(diamond, new Vector3 (ctp.x, ctp.y, 0f), coincaseanimTime).setEaseInBack();
+		LeanTween.alpha(diamond.GetComponent<RectTransform>(), 0.2f, coincaseanimTime).setEaseInBack();
 
 		yield return new WaitForSeconds (coincaseanimTime);
-		Destroy (coin);
+		Destroy (diamond);
 	}
 
 }

@@ -149,11 +149,11 @@ public class EnemyArrowMovement : MonoBehaviour {
     }
 
     void ThrowArrow() {
-        Vector2 fromPos = new Vector2(-0.5f, 0.5f);
+        Vector2 throwDir = new Vector2(-0.5f, 0.5f);
         float speed = GetSpeedByEnemyType();
         rigidBody.isKinematic = false;
         // A single Force-mode push along (-0.5, 0.5), scaled by the chosen speed.
-        rigidBody.AddForce(fromPos * speed, ForceMode2D.Force);
+        rigidBody.AddForce(throwDir * speed, ForceMode2D.Force);
         SoundController.instance.PlayArrowThrowSound(0);
         LeanTween.alpha(gameObject, 1f, 0f);
         isThrown = true;

@@ -45,8 +45,8 @@ public class FirebaseController : SingletonBehaviour<FirebaseController>
 		// The handler is added on every call, so repeated calls on the same object run it more
 		// than once per result.
 		fbase.OnGetSuccess += GetOKHandler;
-		SimpleFirebaseUnity.FirebaseQueue queue1 = new SimpleFirebaseUnity.FirebaseQueue(true);
-		queue1.AddQueueGet(fbase, "print=pretty");
+		SimpleFirebaseUnity.FirebaseQueue queue = new SimpleFirebaseUnity.FirebaseQueue(true);
+		queue.AddQueueGet(fbase, "print=pretty");
 	}
 
 	private void GetOKHandler(SimpleFirebaseUnity.Firebase sender, SimpleFirebaseUnity.DataSnapshot snapshot)

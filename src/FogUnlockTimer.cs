@@ -40,17 +40,17 @@ public class FogUnlockTimer : MonoBehaviour {
 
 
 	private double GetRemainingTime() {
-		string buildingStartTime = EncryptedPlayerPrefs.GetString ("CampaignFogUnlock" + fogNo + "StartTime", string.Empty);
+		string unlockStartTime = EncryptedPlayerPrefs.GetString ("CampaignFogUnlock" + fogNo + "StartTime", string.Empty);
 
-		if (buildingStartTime != string.Empty) {
+		if (unlockStartTime != string.Empty) {
 
-			string[] strs = buildingStartTime.Split (new string[] {","}, StringSplitOptions.None);
+			string[] strs = unlockStartTime.Split (new string[] {","}, StringSplitOptions.None);
 
 			// The stored string is comma-separated year, month, day, hour, minute, second in local
 			// time, as written by ButtonExplore.
-			DateTime finishTime = new DateTime (int.Parse(strs [0]), int.Parse(strs [1]), int.Parse(strs [2]), int.Parse(strs [3]), int.Parse(strs [4]), int.Parse(strs [5]));
+			DateTime unlockStartDate = new DateTime (int.Parse(strs [0]), int.Parse(strs [1]), int.Parse(strs [2]), int.Parse(strs [3]), int.Parse(strs [4]), int.Parse(strs [5]));
 
-			TimeSpan dif = finishTime.AddSeconds (timeInterval).Subtract (DateTime.Now);
+			TimeSpan dif = unlockStartDate.AddSeconds (timeInterval).Subtract (DateTime.Now);
 			return dif.TotalSeconds;
 		} else {
 			// -1 means exploring has not begun; Update checks for this exact value.

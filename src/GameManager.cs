@@ -117,7 +117,6 @@ public class GameManager : SingletonBehaviour<GameManager>
 		SetCurrentItems ();
 		arrowStartPos = arrowPrefab.transform.position;
 		InstantiatePlayerArrow ();
-		Vector3 aPos = player.transform.position;
 		shieldSR.sprite = shieldSprites [(int)SingletonBehaviour<InventoryController>.instance.CurrentShield];
 		shieldImageNormalSprite = shieldImageNormalSprites [(int)SingletonBehaviour<InventoryController>.instance.CurrentShield];
 		shieldImagePressedSprite = shieldImagePressedSprites [(int)SingletonBehaviour<InventoryController>.instance.CurrentShield];
@@ -401,8 +400,8 @@ public class GameManager : SingletonBehaviour<GameManager>
 
 			HelmetType htype = SingletonBehaviour<InventoryController>.instance.CurrentHelmet;
 			playerHelmetSR.sprite = helmetSprites [(int)htype];
-			ArmorType atype2 = SingletonBehaviour<InventoryController>.instance.CurrentArmor;
-			playerArmorSR.sprite = armorSprites [(int)atype2];
+			ArmorType armorType = SingletonBehaviour<InventoryController>.instance.CurrentArmor;
+			playerArmorSR.sprite = armorSprites [(int)armorType];
 		}
 		Debug.Log ("bindex: " + bindex);
 		playerBow.GetComponent<SpriteRenderer> ().sprite = bowSprites [bindex];
@@ -429,18 +428,18 @@ public class GameManager : SingletonBehaviour<GameManager>
 	{		
 		GameObject healthPotionPrefab = giftPrefabs [0];
 		GameObject helmetPrefab = giftPrefabs [4];
-		GameObject coinCaseIR = giftPrefabs [1];
+		GameObject coinCasePrefab = giftPrefabs [1];
 
 		// Bigger coin cases drop as the score grows: 25 or less gives giftPrefabs[1], 26 to 100
 		// gives [2], over 100 gives [3].
 		if (score > 100) {
-			coinCaseIR = giftPrefabs [3];
+			coinCasePrefab = giftPrefabs [3];
 		} else if (score > 25) {
-			coinCaseIR = giftPrefabs [2];
+			coinCasePrefab = giftPrefabs [2];
 		}
 
 		List<GameObject> tmpGifts = new List<GameObject> ();
-		tmpGifts.Add (coinCaseIR);
+		tmpGifts.Add (coinCasePrefab);
 		// A helmet is offered only when the player's head has nothing attached.
 		if (playerHead.transform.childCount == 0) {
 			tmpGifts.Add (helmetPrefab);
@@ -466,13 +465,13 @@ public class GameManager : SingletonBehaviour<GameManager>
 			}
 		}
 		Vector3 instPos = new Vector3 (maxX, maxXY + 2.7f, 0);
-		GameObject helmetGiftGo = Instantiate (rgift, instPos, Quaternion.identity);
-		if (helmetGiftGo.tag == "HelmetPrefab") {
-			HelmetType btype = SingletonBehaviour<InventoryController>.instance.CurrentHelmet;			
+		GameObject giftGo = Instantiate (rgift, instPos, Quaternion.identity);
+		if (giftGo.tag == "HelmetPrefab") {
+			HelmetType htype = SingletonBehaviour<InventoryController>.instance.CurrentHelmet;			
 			List<HelmetType> alltypes = SingletonBehaviour<InventoryController>.instance.AllHelmetTypes;
 			// This gift's sprite is looked up by position in AllHelmetTypes, unlike
 			// CreateNewHelmet, which uses the enum value.
-			helmetGiftGo.GetComponent<SpriteRenderer> ().sprite = helmetSprites [alltypes.IndexOf (btype)];
+			giftGo.GetComponent<SpriteRenderer> ().sprite = helmetSprites [alltypes.IndexOf (htype)];
 		}
 	}
 
@@ -482,8 +481,8 @@ public class GameManager : SingletonBehaviour<GameManager>
 		GameObject helmetGiftGo = Instantiate (helmetPrefab);
 		// The first child of the gift prefab is removed so the new helmet is worn plainly.
 		Destroy (helmetGiftGo.transform.GetChild (0).gameObject);
-		HelmetType btype = SingletonBehaviour<InventoryController>.instance.CurrentHelmet;
-		helmetGiftGo.GetComponent<SpriteRenderer> ().sprite = helmetSprites [(int)btype];
+		HelmetType htype = SingletonBehaviour<InventoryController>.instance.CurrentHelmet;
+		helmetGiftGo.GetComponent<SpriteRenderer> ().sprite = helmetSprites [(int)htype];
 		PlayerShotHelmet (helmetGiftGo);
 	}
 
@@ -938,8 +937,7 @@ public class GameManager : SingletonBehaviour<GameManager>
 	{
 		// Throws if no slot is free, so callers must check that enough slots are available.
 		int rand = Random.Range (0, availableSpawnIndexes.Count);
-		int sRand = availableSpawnIndexes [rand];
-		return sRand;
+		return availableSpawnIndexes [rand];
 	}
 
 	public void BowEmpty ()
@@ -1360,8 +1358,8 @@ public class GameManager : SingletonBehaviour<GameManager>
 		}
 		int numOfEnemyArrows = EncryptedPlayerPrefs.GetInt ("StateNumOfEnemyArrows", 0);
 		for (int i = 0; i < numOfEnemyArrows; i++) {
-			float px = (float)EncryptedPlayerPrefs.GetFloat ("StateEnemyArrow" + i + "PosX", 0);
-			float py = (float)EncryptedPlayerPrefs.GetFloat ("StateEnemyArrow" + i + "PosY", 0);
+			float px = EncryptedPlayerPrefs.GetFloat ("StateEnemyArrow" + i + "PosX", 0);
+			float py = EncryptedPlayerPrefs.GetFloat ("StateEnemyArrow" + i + "PosY", 0);
 			float vx = EncryptedPlayerPrefs.GetFloat ("StateEnemyArrow" + i + "VelX", 0);
 			float vy = EncryptedPlayerPrefs.GetFloat ("StateEnemyArrow" + i + "VelY", 0);
 			Vector3 pos = new Vector3 (px, py, 1f);
@@ -1425,8 +1423,8 @@ public class GameManager : SingletonBehaviour<GameManager>
 		}
 		int numOfEnemyArrows = EncryptedPlayerPrefs.GetInt ("StateCampaignNumOfEnemyArrows", 0);
 		for (int i = 0; i < numOfEnemyArrows; i++) {
-			float px = (float)EncryptedPlayerPrefs.GetFloat ("StateCampaignEnemyArrow" + i + "PosX", 0);
-			float py = (float)EncryptedPlayerPrefs.GetFloat ("StateCampaignEnemyArrow" + i + "PosY", 0);
+			float px = EncryptedPlayerPrefs.GetFloat ("StateCampaignEnemyArrow" + i + "PosX", 0);
+			float py = EncryptedPlayerPrefs.GetFloat ("StateCampaignEnemyArrow" + i + "PosY", 0);
 			float vx = EncryptedPlayerPrefs.GetFloat ("StateCampaignEnemyArrow" + i + "VelX", 0);
 			float vy = EncryptedPlayerPrefs.GetFloat ("StateCampaignEnemyArrow" + i + "VelY", 0);
 			Vector3 pos = new Vector3 (px, py, 1f);

@@ -441,8 +441,7 @@ public class MultiGameContPhoton : SingletonBehaviour<MultiGameContPhoton> {
     /// </summary>
     private void InstantiatePlayerArrow() {
         StartCoroutine(_SadakAnimation());
-        Vector3 p = playerBow.transform.Find("Arrow").position;
-        activeArrow = PhotonNetwork.Instantiate(arrowPrefab.name, p, Quaternion.identity, 0);
+        activeArrow = PhotonNetwork.Instantiate(arrowPrefab.name, playerBow.transform.Find("Arrow").position, Quaternion.identity, 0);
         int bowInd = (int)SingletonBehaviour<InventoryController>.instance.CurrentBow;
         activeArrow.GetComponent<SpriteRenderer>().sprite = arrowRightSprites[bowInd];
         int sfx = EncryptedPlayerPrefs.GetInt("SFXOn", 1);

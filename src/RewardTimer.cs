@@ -75,11 +75,11 @@ public class RewardTimer : MonoBehaviour {
 
 			string[] strs = homeStartTime.Split (new string[] {","}, StringSplitOptions.None);
 
-			DateTime homeFinishTime = new DateTime (int.Parse(strs [0]), int.Parse(strs [1]), int.Parse(strs [2]), int.Parse(strs [3]), int.Parse(strs [4]), int.Parse(strs [5]));
+			DateTime homeStartDate = new DateTime (int.Parse(strs [0]), int.Parse(strs [1]), int.Parse(strs [2]), int.Parse(strs [3]), int.Parse(strs [4]), int.Parse(strs [5]));
 
-			pTime = (int)DateTime.Now.Subtract (homeFinishTime).TotalSeconds;
+			pTime = (int)DateTime.Now.Subtract (homeStartDate).TotalSeconds;
 
-			TimeSpan dif = homeFinishTime.AddSeconds (timeInterval).Subtract (DateTime.Now);
+			TimeSpan dif = homeStartDate.AddSeconds (timeInterval).Subtract (DateTime.Now);
 			return dif.TotalSeconds;
 		} else {
 			// No start time yields 0, so Update treats the town as ready.

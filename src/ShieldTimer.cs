@@ -29,11 +29,11 @@ public class ShieldTimer : MonoBehaviour
 
     void Update()
     {
-        float val = timeLeft / totalTime;
+        float alpha = timeLeft / totalTime;
         // Adds 0.1 below 0.9, so half the time left gives alpha 0.6, while 0.95 stays 0.95.
-        if (val < 0.9f)
-            val += 0.1f;
-        shieldSR.color = new Color(1.0f, 1.0f, 1.0f, val);
+        if (alpha < 0.9f)
+            alpha += 0.1f;
+        shieldSR.color = new Color(1.0f, 1.0f, 1.0f, alpha);
         timeLeft -= Time.deltaTime;
         // Removes the parent only if the object is still at its start position.
         if (timeLeft <= 0.0f && transform.position == startPos)

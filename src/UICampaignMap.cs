@@ -351,10 +351,10 @@ public class UICampaignMap : SingletonBehaviour<UICampaignMap>
     private double GetRemainingTime(int fogNo)
     {
         var finishTimeSeconds = 86400;
-        string endTime = EncryptedPlayerPrefs.GetString("CampaignFogUnlock" + fogNo + "StartTime", string.Empty);
-        if (endTime != string.Empty)
+        string startTime = EncryptedPlayerPrefs.GetString("CampaignFogUnlock" + fogNo + "StartTime", string.Empty);
+        if (startTime != string.Empty)
         {
-            string[] numbers = endTime.Split(new string[] { "," }, StringSplitOptions.None);
+            string[] numbers = startTime.Split(new string[] { "," }, StringSplitOptions.None);
             // Expects six comma-separated integers in year, month, day, hour, minute, second
             // order, as SetLevelStartTime writes them. Any other shape throws.
             DateTime time = new DateTime(Int32.Parse(numbers[0]), Int32.Parse(numbers[1]), Int32.Parse(numbers[2]), Int32.Parse(numbers[3]), Int32.Parse(numbers[4]), Int32.Parse(numbers[5]));
@@ -437,17 +437,17 @@ public class UICampaignMap : SingletonBehaviour<UICampaignMap>
     public void SetLevelPassedTime (int townNo)
     {
         // The default wait is 6 h (21600 s). About 10% of draws give 4 h, and about 10% give 8 h.
-        float driveTime = 21600;
+        float timeInterval = 21600;
         float rand = UnityEngine.Random.value;
         if (rand < 0.1f)
         {
-            driveTime = 14400;
+            timeInterval = 14400;
         } else if (rand > 0.9f)
         {
-            driveTime = 28800;
+            timeInterval = 28800;
         }
             
-        EncryptedPlayerPrefs.SetFloat("CampaignTown" + townNo + "TimeInterval", driveTime);
+        EncryptedPlayerPrefs.SetFloat("CampaignTown" + townNo + "TimeInterval", timeInterval);
     }
 
     private void SetLevelStartTime(int townNo)
@@ -498,15 +498,15 @@ public class UICampaignMap : SingletonBehaviour<UICampaignMap>
     private System.Collections.IEnumerator _DiamondAddAnim(Vector3 pos)
     {
         SoundController.instance.PlayMapCollectCoin(0f);
-        GameObject coin = Instantiate(diamondPrefab, pos, Quaternion.identity);
-        coin.transform.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
+        GameObject diamond = Instantiate(diamondPrefab, pos, Quaternion.identity);
+        diamond.transform.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
         float coincaseanimTime = 0.7f;
         var ctp = diamondPlace.position;
-        LeanTween.move(coin, new Vector3(ctp.x, ctp.y, 0), coincaseanimTime).setEaseInBack();
-        LeanTween.alpha(coin.GetComponent<RectTransform>(), 0.2f, coincaseanimTime).setEaseInBack();
+        LeanTween.move(diamond, new Vector3(ctp.x, ctp.y, 0), coincaseanimTime).setEaseInBack();
+        LeanTween.alpha(diamond.GetComponent<RectTransform>(), 0.2f, coincaseanimTime).setEaseInBack();
 
         yield return new WaitForSeconds(coincaseanimTime);
-        Destroy(coin);
+        Destroy(diamond);
     }
 
     private void CoinAdd(int n)
